@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
-using System.Json.Helpers;
 
 namespace CarWeiboClient
 {

@@ -2,7 +2,6 @@ using System;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 using System.Json;
-using WeiboLibrary;
 using System.Drawing;
 
 namespace CarWeiboClient

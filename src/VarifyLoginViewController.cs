@@ -5,9 +5,6 @@ using MonoTouch.UIKit;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Json;
-using System.Json.Helpers;
-using BigPicture.Twitter.OAuth;
-using System.Json.Extensions;
 using MonoTouch.AddressBook;
 
 namespace CarWeiboClient
@@ -103,7 +100,7 @@ namespace CarWeiboClient
 						// The trailing comma from the loop is still on the end of mobiles.
 						string param = "uid="+user.uid+"&mobiles="+numbers;
 								
-						JsonValue json =BigPicture.Twitter.OAuth.NetLibrary.PostData(url,param);
+						JsonValue json =NetLibrary.PostData(url,param);
 								
 						UsersReturn ru =JsonHelper.ParseJsonToTxlUsersReturn((JsonObject)json);
 						PhoneUsersViewController pvc = new PhoneUsersViewController(user,ru.users);
@@ -133,7 +130,7 @@ namespace CarWeiboClient
 						{							
 							string DisMobileUL = "https://api.carweibo.example/1/contacts/mobile_unbind.json";
 							string DisMobileP = "uid="+user.uid+"&mobile="+user.mobile;
-							JsonValue ResultU =BigPicture.Twitter.OAuth.NetLibrary.PostData(DisMobileUL,DisMobileP);
+							JsonValue ResultU =NetLibrary.PostData(DisMobileUL,DisMobileP);
 							SystemReturn DisMobileR = JsonHelper.ParseJsonToSystemReturn((JsonObject)ResultU);
 							// Only a ret of "100" clears the mobile. Any other value shows nothing
 							// and changes nothing.
