@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
 using MonoTouch.UIKit;
 using Xunit;
 
@@ -34,13 +36,75 @@ namespace CarWeiboClient.Tests
 
 		public string Launch ()
 		{
-			typeof (AppDelegate).ToString ();
+			typeof (AppDelegate).ToString (); // loads the app, where the shell finds the delegate
 			return Screen = TouchShell.Launch ("AppDelegate");
 		}
 
-		public string Do (string command)
+		// Runs each command in turn and gives the last screen.
+		public string Do (params string [] commands)
 		{
-			return Screen = TouchShell.Do (command);
+			foreach (var command in commands)
+				Screen = TouchShell.Do (command);
+			return Screen;
+		}
+
+		public void Shows (params string [] texts)
+		{
+			foreach (var text in texts)
+				Assert.True (Screen.Contains (text), text + " is not on the screen:\n" + Screen);
+		}
+
+		// The number of the item on whose line text stands, or of the item (a row) that line is in;
+		// below counts the items after it.
+		public string Item (string text, int below = 0)
+		{
+			var lines = Screen.Split ('\n');
+			int at = Array.FindIndex (lines, l => l.Contains (text));
+			Assert.True (at >= 0, text + " is not on the screen:\n" + Screen);
+			while (!lines [at].TrimStart ().StartsWith ("["))
+				at--;
+			return (int.Parse (lines [at].Trim ().Substring (1).Split (']') [0]) + below).ToString ();
+		}
+
+		public string Saved (string key)
+		{
+			var file = Path.Combine (Home, "defaults");
+			var values = JsonSerializer.Deserialize<Dictionary<string, string>> (File.ReadAllText (file));
+			return values.TryGetValue (key, out var v) ? v : null;
+		}
+
+		public void Write (string name, string text)
+		{
+			System.IO.File.WriteAllText (Path.Combine (Home, name), text);
+		}
+
+		// A first launch, past the intro to the log in screen.
+		public void Start ()
+		{
+			Launch ();
+			Do ("tap 05_nav");
+		}
+
+		// From the log in screen: registers, completes the profile, and is back at log in.
+		public void Register (string name, string series = "速腾")
+		{
+			Do ("tap 注册", "type 邮箱地址 " + name + "@car.cn", "type 用户名 " + name, "type 密码 secret1", "type 确认密码 secret1", "tap next_nav", "alert 0");
+			Do ("type 车型 " + series, "tap 完成", "alert 0");
+		}
+
+		// From the log in screen to the main tabs.
+		public void LogIn (string name)
+		{
+			Do ("type txtUserName " + name, "type txtPwd secret1", "tap 登录");
+		}
+
+		// Signs the saved user out and logs in as another.
+		public void Become (string name)
+		{
+			var file = Path.Combine (Home, "defaults");
+			System.IO.File.WriteAllText (file, System.IO.File.ReadAllText (file).Replace ("\"isLogin\":\"1\"", "\"isLogin\":\"0\""));
+			Launch ();
+			LogIn (name);
 		}
 
 		public void Dispose ()

@@ -30,6 +30,8 @@ public class Server
 
 	public Server(int port) => Port = port;
 
+	public string Token(string uid) { lock (k) return Find(uid)?.Token; }
+
 	public void Start()
 	{
 		l = new HttpListener();

@@ -496,8 +496,8 @@ namespace MonoTouch.UIKit
 					var cell = all [section] [r];
 					var path = NSIndexPath.FromRowSection (r, section);
 					var edit = Editing ? " (edit: " + source.EditingStyleForRow (this, path).ToString ().ToLower () + ")" : "";
-					s.Add (depth, cell.Describe () + edit, new Row { Table = this, Path = path }, () => source.RowSelected (this, path),
-						cell.Outlet, cell.TextLabel.Text);
+					var names = cell.subviews.OfType<UILabel> ().Select (l => l.Text).Append (cell.Outlet).Append (cell.TextLabel.Text);
+					s.Add (depth, cell.Describe () + edit, new Row { Table = this, Path = path }, () => source.RowSelected (this, path), names.ToArray ());
 					foreach (var v in cell.subviews.ToArray ())
 						v.Draw (s, depth + 1);
 				}

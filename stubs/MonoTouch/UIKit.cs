@@ -902,7 +902,14 @@ namespace MonoTouch.UIKit
 		internal UIApplicationDelegate Delegate;
 		internal UIWindow KeyWindow;
 
-		public int ApplicationIconBadgeNumber { get; set; }
+		// The badge stays on the home screen between launches, so it is kept in the device folder.
+		public int ApplicationIconBadgeNumber {
+			get { return File.Exists (Device.PathOf ("badge")) ? int.Parse (File.ReadAllText (Device.PathOf ("badge"))) : 0; }
+			set {
+				Directory.CreateDirectory (Device.Home);
+				File.WriteAllText (Device.PathOf ("badge"), value.ToString ());
+			}
+		}
 		public bool NetworkActivityIndicatorVisible { get; set; }
 
 		public void SetStatusBarHidden (bool hidden, bool animated)
