@@ -98,6 +98,18 @@ namespace CarWeiboClient.Tests
 			Do ("type txtUserName " + name, "type txtPwd secret1", "tap 登录");
 		}
 
+		public string LastCode ()
+		{
+			return System.Text.RegularExpressions.Regex.Match (ServiceOut.ToString (), @"(\d{6})\s*$").Groups [1].Value;
+		}
+
+		// From 首页: binds the mobile with the code the service sent, to the success screen.
+		public void Bind (string mobile)
+		{
+			Do ("tap 手机通讯录匹配", "tap 开始查找", "type txtNumber " + mobile, "tap btn_next");
+			Do ("type txtCode " + LastCode (), "tap btn_next", "alert 0");
+		}
+
 		// Signs the saved user out and logs in as another.
 		public void Become (string name)
 		{
