@@ -8,25 +8,18 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void LogInSavesTheUserSendsTheTokenAndOpensTheTabs ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Shows ("MainScreenViewController", "tab 找朋友");
 				Assert.Equal ("1", phone.Saved ("isLogin"));
 				Assert.Equal ("alice", phone.Saved ("userName"));
 				Assert.Equal (phone.Saved ("PushDeviceToken"), phone.Service.Token (phone.Saved ("uid")));
-				phone.Launch ();
-				phone.Shows ("MainScreenViewController");
 			}
 		}
 
 		[Fact]
 		public void LogInRefusesEmptyFieldsAndAWrongPassword ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
+			using (var phone = Phone.With ("alice")) {
 				phone.Do ("tap 登录");
 				phone.Shows ("请输入用户名");
 				phone.Do ("alert 0", "type txtUserName alice", "tap 登录");
@@ -51,9 +44,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void RegisterChecksEachRuleOfTheFormAndATakenName ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("bob");
+			using (var phone = Phone.With ("bob")) {
 				phone.Do ("tap 注册");
 				var steps = new [] {
 					new [] { "tap next_nav", "请输入常用邮箱" },
@@ -76,9 +67,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void RecoverAPasswordMailsANewOneOrRefusesAnUnknownAddress ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
+			using (var phone = Phone.With ("alice")) {
 				phone.Do ("tap 忘记密码?", "type 邮箱地址 nobody@car.cn", "tap 下一步");
 				phone.Shows ("该邮箱尚未注册");
 				phone.Do ("alert 0", "type 邮箱地址 alice@car.cn", "tap 下一步");

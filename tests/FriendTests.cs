@@ -32,10 +32,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MailToOneselfIsRefused ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 找朋友", "type search alice", "tap 私信");
 				phone.Shows ("您不能自言自语!", "FriendController");
 			}
@@ -44,11 +41,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void NearbyPeopleWithAPositionAreListedNearestFirst ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.Register ("bob");
-				phone.Register ("carl");
+			using (var phone = Phone.With ("alice", "bob", "carl")) {
 				phone.LogIn ("carl");
 				phone.Write ("location.txt", "31.0,121.0");
 				phone.Do ("tap 找朋友", "tap 附近的人");
@@ -82,10 +75,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void WhoViewedMeListsTheVisitorWithTheTimeOfTheVisit ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.Register ("bob");
+			using (var phone = Phone.With ("alice", "bob")) {
 				phone.LogIn ("alice");
 				phone.Do ("tap 找朋友", "type search bob");
 				phone.Do ("tap " + phone.Item ("label \"bob\""));
@@ -98,11 +88,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MayInterestCountsIndirectFollowsAndFollowTurnsIntoFollowed ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.Register ("bob");
-				phone.Register ("carl");
+			using (var phone = Phone.With ("alice", "bob", "carl")) {
 				phone.LogIn ("bob");
 				phone.Do ("tap 找朋友", "tap 可能感兴趣的人");
 				phone.Do ("tap " + phone.Item ("/ carl", 1));
@@ -119,10 +105,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MyProfileShowsTheUsersFieldsInTheProfileLayout ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 找朋友");
 				phone.Do ("tap " + phone.Item ("/ alice"));
 				phone.Shows ("UserViewController", "label \"alice\"", "label \"male\"", "image picture of");
@@ -132,10 +115,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MessagesShowTheConversationAndASentMessage ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.Register ("bob");
+			using (var phone = Phone.With ("alice", "bob")) {
 				phone.LogIn ("alice");
 				phone.Do ("tap 找朋友", "type search bob", "tap 私信", "type 私信 你好", "tap 发送");
 				phone.Shows ("我 ", ": 你好");
@@ -148,10 +128,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void BadgeNumbersShowTheCountsAndNoneForZero ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				User alice = new User { uid = phone.Saved ("uid"), username = "alice", face = phone.Saved ("face") };
 				FriendController friends = new FriendController (ref alice);
 				friends.GetBudgeValue ("3", "0");

@@ -85,6 +85,24 @@ namespace CarWeiboClient.Tests
 			Do ("tap 05_nav");
 		}
 
+		// A phone past the intro with these users registered, on the log in screen.
+		public static Phone With (params string [] names)
+		{
+			var phone = new Phone ();
+			phone.Start ();
+			foreach (var name in names)
+				phone.Register (name);
+			return phone;
+		}
+
+		// A phone on the main tabs of alice.
+		public static Phone SignedIn ()
+		{
+			var phone = With ("alice");
+			phone.LogIn ("alice");
+			return phone;
+		}
+
 		// From the log in screen: registers, completes the profile, and is back at log in.
 		public void Register (string name, string series = "速腾")
 		{

@@ -5,19 +5,11 @@ namespace CarWeiboClient.Tests
 {
 	public class MainTests
 	{
-		static Phone SignedIn ()
-		{
-			var phone = new Phone ();
-			phone.Start ();
-			phone.Register ("alice");
-			phone.LogIn ("alice");
-			return phone;
-		}
 
 		[Fact]
 		public void GroupsAreAddedAndDeletedOnTheServiceAndTheMainScreenRedraws ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 编辑分组");
 				phone.Shows ("EditGroupViewController", "(请输入组名)", "(edit: insert)");
 				phone.Do ("edit " + phone.Item ("(edit: insert)"));
@@ -33,7 +25,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void PictureIsLoadedSavedToThePhotosAndZoomedByADoubleTap ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 查看头像");
 				phone.Shows ("DoubleZoom", "bar: 查看原图", "image picture of");
 				phone.Do ("tap 保存");
@@ -51,7 +43,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void AMissingPictureIsReported ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				var face = phone.Saved ("face");
 				phone.Write ("defaults", File.ReadAllText (Path.Combine (phone.Home, "defaults")).Replace (face, face.Replace ("/1.jpg", "/9.jpg")));
 				phone.Launch ();
@@ -63,7 +55,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MyPageIsLoadedAndBackDismissesIt ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 我的主页");
 				phone.Shows ("WebViewController", "web page " + phone.Saved ("domain") + " (loaded, ");
 				Assert.DoesNotContain ("working", phone.Screen);
@@ -76,7 +68,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void AboutOpensAndBackPops ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 关于");
 				phone.Shows ("AboutViewController", "bar: 关于");
 				phone.Do ("tap back_nav");

@@ -7,10 +7,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void BindingSendsACodeChecksItAndSavesTheMobileThenUnbindAsksFirst ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 手机通讯录匹配", "tap 开始查找", "type txtNumber 13800000001", "tap btn_next");
 				phone.Shows ("VarifyNumberView", "验证码已发送至13800000001");
 				Assert.Contains ("SMS to 13800000001", phone.ServiceOut.ToString ());
@@ -31,10 +28,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void BindingRefusesABadNumberAnEmptyCodeAndAWrongCode ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 手机通讯录匹配", "tap 开始查找", "type txtNumber 12345", "tap btn_next");
 				phone.Shows ("手机号码格式不正确", "SendUserPhoneNumber");
 				phone.Do ("alert 0", "type txtNumber 13800000001", "tap btn_next", "tap btn_next");
@@ -48,10 +42,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void MatchingUploadsTheAddressBookAndListsTheUsersFoundOrSkipsToTheTabs ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.Register ("bob");
+			using (var phone = Phone.With ("alice", "bob")) {
 				phone.LogIn ("bob");
 				phone.Bind ("13800000002");
 				phone.Become ("alice");
@@ -69,10 +60,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void AnEmptyAddressBookIsReported ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Bind ("13800000001");
 				phone.Do ("tap 查找通讯录好友", "tap btnSearch");
 				phone.Shows ("您的通讯录为空!", "StartSearchNumbers");
@@ -85,10 +73,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void AddressBookWithoutAMobileOpensTheBindingScreens ()
 		{
-			using (var phone = new Phone ()) {
-				phone.Start ();
-				phone.Register ("alice");
-				phone.LogIn ("alice");
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 找朋友", "tap 通讯录", "tap btn_send");
 				phone.Shows ("StartPersonNumber", "启用手机通讯录匹配");
 				phone.Do ("alert 1");

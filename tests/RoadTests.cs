@@ -7,14 +7,6 @@ namespace CarWeiboClient.Tests
 {
 	public class RoadTests
 	{
-		static Phone SignedIn ()
-		{
-			var phone = new Phone ();
-			phone.Start ();
-			phone.Register ("alice");
-			phone.LogIn ("alice");
-			return phone;
-		}
 
 		static byte [] Picture (Phone phone, string file)
 		{
@@ -27,7 +19,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void ReportSendsTheChosenStateWithThePosition ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Write ("location.txt", "39.9,116.4");
 				phone.Do ("tap 报告路况");
 				phone.Shows ("RoadStateViewController", "<多车缓行>", "<不清楚方向>");
@@ -43,7 +35,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void ReportWithLocationOffIsRefused ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 报告路况", "seg segState 2", "tap send_nav");
 				phone.Shows ("定位服务尚未开启!", "RoadStateViewController");
 				Assert.Empty (phone.Service.Statuses);
@@ -53,7 +45,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void PhotoReportUploadsTheTextAndTheCameraOrLibraryPicture ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Write ("location.txt", "39.9,116.4");
 				var jpeg = Picture (phone, "camera/road.jpg");
 				phone.Do ("tap 报告路况", "seg segState 2", "tap btnCamera");
@@ -77,7 +69,7 @@ namespace CarWeiboClient.Tests
 		[Fact]
 		public void PhotoReportWithoutAPictureIsRefused ()
 		{
-			using (var phone = SignedIn ()) {
+			using (var phone = Phone.SignedIn ()) {
 				phone.Write ("location.txt", "39.9,116.4");
 				phone.Do ("tap 报告路况", "tap btnCamera", "tap PF_nav_a");
 				phone.Shows ("请拍摄照片", "RoadSendViewController");
