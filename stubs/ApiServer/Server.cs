@@ -261,7 +261,7 @@ public class Server
 				return Ok("", "data", lastGroup + "");
 			case "/1/grouping/deleteonegroup.json":
 				{
-					if (groups.RemoveAll(g => g[0] == Arg("lastGroup") && g[1] == Arg("uid")) > 0) return Ok("", "data", "1");
+					if (groups.RemoveAll(g => g[0] == Arg("gid") && g[1] == Arg("uid")) > 0) return Ok("", "data", "1");
 					var d = Refuse("分组不存在"); d["data"] = "0"; return d;
 				}
 			case "/1/direct_messages/conversation.json":
