@@ -38,7 +38,10 @@ namespace MonoTouch.UIKit
 			lock (queue)
 				queue.Clear ();
 			Thread = Thread.CurrentThread;
-			idle = BusyThreads ();
+			idle = Enumerable.Range (0, 5).Min (_ => {
+				Thread.Sleep (2);
+				return BusyThreads ();
+			});
 			SynchronizationContext.SetSynchronizationContext (new Context ());
 		}
 
