@@ -387,12 +387,9 @@ namespace MonoTouch.UIKit
 		{
 		}
 
-		public UITableView (RectangleF frame) : base (frame)
+		public UITableView (RectangleF frame)
 		{
-		}
-
-		public UITableView (RectangleF frame, UITableViewStyle style) : base (frame)
-		{
+			Frame = frame;
 		}
 
 		public bool Editing { get; private set; }

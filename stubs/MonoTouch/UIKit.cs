@@ -62,7 +62,7 @@ namespace MonoTouch.UIKit
 
 	public class UIColor : NSObject
 	{
-		public static readonly UIColor Black = new UIColor (), White = new UIColor (), Clear = new UIColor ();
+		public static readonly UIColor Black = new UIColor (), White = new UIColor ();
 		internal UIImage Pattern;
 
 		public static UIColor FromRGB (int red, int green, int blue)
@@ -449,14 +449,6 @@ namespace MonoTouch.UIKit
 
 	public class UIScrollView : UIView
 	{
-		public UIScrollView ()
-		{
-		}
-
-		public UIScrollView (RectangleF frame) : base (frame)
-		{
-		}
-
 		public SizeF ContentSize { get; set; }
 		public float ZoomScale { get; private set; } = 1;
 		public Func<UIScrollView, UIView> ViewForZoomingInScrollView { get; set; }
