@@ -86,7 +86,7 @@ namespace CarWeiboClient.Tests
 		}
 
 		[Fact]
-		public void MayInterestCountsIndirectFollowsAndFollowTurnsIntoFollowed ()
+		public void MayInterestCountsIndirectFollowsAndKeepsFollowedUsersAsFollowed ()
 		{
 			using (var phone = Phone.With ("alice", "bob", "carl")) {
 				phone.LogIn ("bob");
@@ -98,7 +98,7 @@ namespace CarWeiboClient.Tests
 				Assert.Equal (phone.Item ("/ bob", 1), phone.Item ("已关注"));
 				phone.Do ("tap back_nav", "tap 可能感兴趣的人");
 				phone.Shows ("carl / 1个间接关注人");
-				Assert.DoesNotContain ("/ bob", phone.Screen);
+				Assert.Equal (phone.Item ("/ bob", 1), phone.Item ("已关注"));
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace CarWeiboClient.Tests
 			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 找朋友");
 				phone.Do ("tap " + phone.Item ("/ alice"));
-				phone.Shows ("UserViewController", "label \"alice\"", "label \"male\"", "image picture of");
+				phone.Shows ("UserViewController", "label \"alice\"", "label \"male\"", "label \"速腾\"", "image picture of");
 			}
 		}
 

@@ -90,7 +90,7 @@ public class Server
 		{
 			["uid"] = u.Id, ["username"] = u.Name, ["domain"] = $"http://{host}/u/{u.Id}", ["gender"] = u.Gender,
 			["face"] = $"http://{host}/face/{u.Id}.jpg", ["mobile"] = u.Mobile, ["series"] = u.Series, ["description"] = "",
-			["province"] = "", ["city"] = "", ["level"] = "", ["vip_info"] = "", ["validate"] = "0",
+			["province"] = "", ["city"] = "", ["level"] = "", ["vip_info"] = u.Series, ["validate"] = "0",
 			["fans_count"] = accounts.Count(f => f.Follows.Contains(u.Id)) + "", ["follow_count"] = u.Follows.Count + "",
 			["topic_count"] = Statuses.Count(s => s.Uid == u.Id) + ""
 		};
@@ -98,10 +98,10 @@ public class Server
 		return d;
 	}
 
-	D Page(IEnumerable<D> xs)
+	D Page(IEnumerable<D> xs, bool whole = false)
 	{
 		var a = xs.ToList();
-		if (!(int.TryParse(Arg("count"), out int n) || int.TryParse(Arg("pagesize"), out n)) || n < 1) n = 10;
+		if (!(int.TryParse(Arg("count"), out int n) || int.TryParse(Arg("pagesize"), out n)) || n < 1) n = whole && Arg("page") == "" ? Math.Max(a.Count, 1) : 10;
 		if (!int.TryParse(Arg("page"), out int g) || g < 1) g = 1;
 		var d = Ok(); d["users"] = a.Skip((g - 1) * n).Take(n).ToList(); d["total_number"] = a.Count;
 		return d;
@@ -200,7 +200,7 @@ public class Server
 				{
 					var up = Arg("mobiles").Split(',').Where(s => LastDigits(s) != "").ToList();
 					return Page(accounts.Where(x => x != u && x.Mobile != "").Select(x => (x, m: up.Find(s => LastDigits(s) == LastDigits(x.Mobile))))
-						.Where(t => t.m != null).Select(t => Describe(t.x, ("mobile", t.m))));
+						.Where(t => t.m != null).Select(t => Describe(t.x, ("mobile", t.m))), whole: true);
 				}
 			case "/1/search/user.json":
 				{
@@ -217,9 +217,9 @@ public class Server
 			case "/1/suggestions/users/may_interested.json":
 				{
 					if (u == null) return Page([]);
-					return Page(accounts.Where(x => x != u && !u.Follows.Contains(x.Id))
+					return Page(accounts.Where(x => x != u)
 						.Select(x => (x, n: u.Follows.Count(f => Find(f)?.Follows.Contains(x.Id) == true)))
-						.OrderByDescending(t => t.n).Select(t => Describe(t.x, ("contact", t.n + ""), ("is_follow", "0"))));
+						.OrderByDescending(t => t.n).Select(t => Describe(t.x, ("contact", t.n + ""), ("is_follow", u.Follows.Contains(t.x.Id) ? "1" : "0"))));
 				}
 			case "/1/lbs/get_around_people.json":
 				{
