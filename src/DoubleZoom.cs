@@ -49,16 +49,19 @@ namespace CarWeiboClient
 			right.Style = UIBarButtonItemStyle.Plain;
 			right.Clicked +=delegate(object c,EventArgs e) {
 				UIImage image = ImageView.Image;
-				// Saves whatever ImageView holds at the moment of the tap.
+				// Saves whatever ImageView holds at the moment of the tap; nothing before the image
+				// has loaded.
+				if (image == null)
+					return;
 				image.SaveToPhotosAlbum (delegate(UIImage saveimage,NSError error) {
 
-					Alert.showmsg("保存成功");
+					Alert.showmsg(error == null ? "保存成功" : "保存失败");
 				});
 			};
 			this.NavigationItem.SetRightBarButtonItem(right,true);
 			ca.show();
-			// GetImage immediately marshals its work back to the main thread, because UIKit views
-			// may only be touched there. The download therefore runs on the main thread too.
+			// GetImage downloads on the worker thread, then marshals back to the main thread, because
+			// UIKit views may only be touched there.
 			System.Threading.ThreadPool.QueueUserWorkItem(GetImage);	
 		}
 		private void LoadComplete()
@@ -104,11 +107,11 @@ namespace CarWeiboClient
 		}
 		void GetImage(object state)
 		{
+			NSUrl url = NSUrl.FromString(ImageUrl);
+			NSData data = NSData.FromUrl(url);
 			this.InvokeOnMainThread(new NSAction(delegate {
 				try
 				{
-					NSUrl url = NSUrl.FromString(ImageUrl);
-					NSData data = NSData.FromUrl(url);
 					UIImage img = UIImage.LoadFromData(data);
 					ImageView.Image = img;
 					this.ImageView.ContentMode = UIViewContentMode.ScaleAspectFit;

@@ -126,8 +126,9 @@ namespace CarWeiboClient
 				switch(editingStyle) {
 					case UITableViewCellEditingStyle.Delete://删除组
 						// DeleteGroup must read the group before RemoveAt shifts the indices. The
-						// row is removed locally whatever DeleteGroup returns.
-						this.DeleteGroup(userController.Rows[indexPath.Row]);
+						// row is removed locally only once the service has deleted the group.
+						if (!this.DeleteGroup(userController.Rows[indexPath.Row]))
+							break;
 						userController.Rows.RemoveAt (indexPath.Row);
 						
 						tableView.DeleteRows (new NSIndexPath[] { indexPath }, UITableViewRowAnimation.Fade);
@@ -135,8 +136,12 @@ namespace CarWeiboClient
 						
 					case UITableViewCellEditingStyle.Insert:
 						// indexPath.Row equals Rows.Count here, so the new group goes after all
-						// existing groups and before the insert row.
-						userController.Rows.Insert(indexPath.Row,this.InsertGroup(userController.user.uid,"未命名"));
+						// existing groups and before the insert row; a group the service did not
+						// create (no id) is not added.
+						Group created = this.InsertGroup(userController.user.uid,"未命名");
+						if (created.id == null)
+							break;
+						userController.Rows.Insert(indexPath.Row,created);
 						tableView.InsertRows (new NSIndexPath[] { indexPath }, UITableViewRowAnimation.Fade);
 						break;
 						
@@ -165,6 +170,10 @@ namespace CarWeiboClient
 					}
 					
 					Group row = userController.Rows[indexPath.Row];
+					// A reused cell still holds the field of the row it showed before.
+					foreach (UIView old in cell.Subviews)
+						if (old is UITextField)
+							old.RemoveFromSuperview ();
 					UITextField textfield = new UITextField(new RectangleF(cell.Frame.X+40,cell.Frame.Y+10,250,30));
 					textfield.Text = row.group_name;;
 					textfield.BorderStyle = UITextBorderStyle.RoundedRect;

@@ -56,8 +56,8 @@ namespace CarWeiboClient
 			{
 				manager.StopUpdatingLocation ();
 				
-				userController.lat = newLocation.Coordinate.Latitude.ToString ();				
-				userController.longt = newLocation.Coordinate.Longitude.ToString ();
+				userController.lat = newLocation.Coordinate.Latitude.ToString (System.Globalization.CultureInfo.InvariantCulture);				
+				userController.longt = newLocation.Coordinate.Longitude.ToString (System.Globalization.CultureInfo.InvariantCulture);
 				
 				userController.NavigateTo ();
 			}
@@ -193,6 +193,8 @@ namespace CarWeiboClient
 				{
 					NSUrl startUrl = NSUrl.FromString(controller.ImageUrl);
 				    NSData imageData = NSData.FromUrl(startUrl);
+				    if(imageData==null)
+				    	return;
 
 				    // ** IMPORTANT ** To interact with UI elements, must be done on main thread
 				    InvokeOnMainThread(delegate {
@@ -228,21 +230,27 @@ namespace CarWeiboClient
 			
 			private void AddNewRows (object sender)
 			{
+				int loadpagenum = userController.pageNum+1;	
+				string url =userController.api;
+				string para = "?uid="+ userController.self.uid + "&pagesize=" + userController.pageSize + "&keyword="+ Uri.EscapeDataString (userController.keyword) + "&page="+ loadpagenum ;
+				// The page is fetched on this worker thread; only the rows are changed on the main thread.
+				JsonValue ret = null;
+				Exception error = null;
+				try {
+					ret = NetLibrary.GetData (url + para);
+				} catch (Exception e) {
+					error = e;
+				}
 				// Invoke back on the main UI thread, so that we can interact with UI controls
 				InvokeOnMainThread (delegate {
 					
 					UITableView _tableView = (UITableView) sender;
-					int loadpagenum = userController.pageNum+1;	
 					
 					try {
 						
-						string url =userController.api;
-						
-						string para = "?uid="+ userController.self.uid + "&pagesize=" + userController.pageSize + "&keyword="+ userController.keyword + "&page="+ loadpagenum ;
-							
 						userController.tempapi = url + para;
-								
-						JsonValue ret = NetLibrary.GetData (userController.tempapi);
+						if (error != null)
+							throw error;
 								
 						UsersReturn usersret = JsonHelper.ParseJsonToUsersReturn ((JsonObject)ret);
 							
@@ -307,7 +315,7 @@ namespace CarWeiboClient
 			searchBar.TextChanged += delegate {
 				pageNum=1;
 				keyword = searchBar.Text ;				
-				string para = "?uid=" + self.uid + "&pagesize=" + pageSize + "&keyword="+ keyword + "&page="+ pageNum;
+				string para = "?uid=" + self.uid + "&pagesize=" + pageSize + "&keyword="+ Uri.EscapeDataString (keyword) + "&page="+ pageNum;
 				tempapi = api + para;
 				
 				ThreadPool.QueueUserWorkItem (new WaitCallback(ReloadUsers), null);			
@@ -338,7 +346,7 @@ namespace CarWeiboClient
 			root.Add(new Section(lab){
 
 				new StyledStringElement(self.username,UserInfo){
-				Image =LoadFace(self.face).Scale(new SizeF(35,35)),
+				Image =LoadFace(self.face)?.Scale(new SizeF(35,35)),
 					Font = UIFont.FromName("Helvetica",16),
 					Accessory = UITableViewCellAccessory.DisclosureIndicator
 				}
@@ -448,6 +456,11 @@ namespace CarWeiboClient
 					locMgr.StartUpdatingLocation ();
 					push = false;
 				}
+				else
+				{
+					ca.hide ();
+					Alert.showmsg ("定位服务尚未开启!");
+				}
 				
 			});
 			
@@ -472,7 +485,8 @@ namespace CarWeiboClient
 		
 		private void NavigateToUserDetail (object state)
 		{
-			InvokeOnMainThread(delegate {
+			// The address book is read and uploaded on this worker thread; the screen is changed on
+			// the main thread.
 				try {
 					//获取手机通讯花名册
 					string mobiles =string.Empty;
@@ -508,16 +522,18 @@ namespace CarWeiboClient
 					
 					
 					//上传
-					string api = "http://api.carportal.example/1/contacts/get_mobile_user.json";
+					string api = "https://api.carportal.example/1/contacts/get_mobile_user.json";
 
 					if(string.IsNullOrEmpty(mobiles))
 					{
+						InvokeOnMainThread(delegate {
 						ca.hide ();
 						Alert.showmsg ("您的通讯录为空!");
+						});
 						return;
 					}
 													
-					string para = "uid=" +self.uid + "&mobiles=" + mobiles;
+					string para = "uid=" +self.uid + "&mobiles=" + Uri.EscapeDataString(mobiles);
 					
 					JsonValue ret = NetLibrary.PostData(api,para);
 					UsersReturn userreturn = JsonHelper.ParseJsonToTxlUsersReturn((JsonObject)ret);
@@ -535,15 +551,18 @@ namespace CarWeiboClient
 					
 					
 					
+					InvokeOnMainThread(delegate {
 					ca.hide ();
 					PhoneUsersViewController vc = new PhoneUsersViewController(self,userreturn.users);
 					vc.Title = "搜寻结果";
 					NavigationController.PushViewController (vc, true);
+					});
 				} catch (Exception) {
+					InvokeOnMainThread(delegate {
 					ca.hide();
 					Alert.showmsg("下载数据失败");
+					});
 				}
-			});
 			
 		}
 		
@@ -631,13 +650,25 @@ namespace CarWeiboClient
 		
 		private void ReloadUsers (object state)
 		{				
+			// The search runs on this worker thread; only the table is changed on the main thread.
+			string searched = tempapi;
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.GetData (searched);
+			} catch (Exception e) {
+				error = e;
+			}
 			InvokeOnMainThread(delegate {
+			if (searched != tempapi)
+				return; // a later keystroke has started a newer search
 			ret = new UsersReturn();
 			
 			try {
 				tableView.Source = null;
 				tableView.ReloadData ();
-				JsonValue json = NetLibrary.GetData (tempapi);
+				if (error != null)
+					throw error;
 				
 				ret = JsonHelper.ParseJsonToUsersReturn ((JsonObject)json);
 				

@@ -35,7 +35,6 @@ namespace CarWeiboClient
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();
-			user=null;
 			
 			ReleaseDesignerOutlets ();
 		}

@@ -47,6 +47,8 @@ namespace CarWeiboClient
 				}
 				void LoginFunc (object sender)
 				{
+						string url = "https://api.carowners.example/1/account/dologin.json";
+						string parameterizedString = string.Empty;
 						this.InvokeOnMainThread (delegate {
 								if (string.IsNullOrEmpty (txtUserName.Text.Trim ())) {
 										ca.hide ();
@@ -59,12 +61,23 @@ namespace CarWeiboClient
 										Alert.showmsg ("请输入密码");
 										return;
 								}
-								string url = "http://api.carowners.example/1/account/dologin.json";
-								string parameterizedString = string.Empty;
 								parameterizedString = "username=" + Uri.EscapeDataString (txtUserName.Text.Trim ()) + "&password=" + Uri.EscapeDataString (txtPwd.Text.Trim ());
+						});
+						if (parameterizedString == string.Empty)
+								return;
+						// The request runs on this worker thread; the main thread only shows its result.
+						JsonValue jv = null;
+						Exception error = null;
+						try {
+								//登陆
+								jv = NetLibrary.PostData (url, parameterizedString);
+						} catch (Exception e) {
+								error = e;
+						}
+						this.InvokeOnMainThread (delegate {
 								try {
-										//登陆
-										JsonValue jv = NetLibrary.PostData (url, parameterizedString);
+										if (error != null)
+												throw error;
 										LoginReturn lr = JsonHelper.ParseJsonToLoginReturn ((JsonObject)jv);
 										ca.hide ();
 										if (lr.ret == "100") {
@@ -104,7 +117,6 @@ namespace CarWeiboClient
 
 				void UpLoadBind (object state)
 				{
-						this.InvokeOnMainThread (delegate {
 								string uid = state as string;
 								string deviceToken = NSUserDefaults.StandardUserDefaults.StringForKey ("PushDeviceToken");
 								if (string.IsNullOrEmpty (deviceToken)) {
@@ -112,13 +124,11 @@ namespace CarWeiboClient
 								}
 								try {
 										//访问网络，上传push用的bind
-										string url = "http://api.carowners.example/1/account/token.json";
+										string url = "https://api.carowners.example/1/account/token.json";
 										string param = "uid=" + Uri.EscapeDataString (uid ?? string.Empty) + "&token=" + Uri.EscapeDataString (deviceToken);
 										NetLibrary.PostData (url, param);
 								} catch (Exception) {
 								}
-
-						});
 				}
 				public override void ViewDidUnload ()
 				{

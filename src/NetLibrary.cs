@@ -32,9 +32,9 @@ namespace CarWeiboClient
                 using(Stream outStream=request.GetRequestStream())
                 {
                     outStream.Write(data, 0, data.Length);
-                    HttpWebResponse response=(HttpWebResponse)request.GetResponse();
-                    StreamReader reader=new StreamReader(response.GetResponseStream(), Encoding.Default);
-                    result=JsonValue.Load(reader);
+                    using(HttpWebResponse response=(HttpWebResponse)request.GetResponse())
+                    using(StreamReader reader=new StreamReader(response.GetResponseStream(), Encoding.Default))
+                        result=JsonValue.Load(reader);
                 }
             }
             catch(Exception){
@@ -66,9 +66,9 @@ namespace CarWeiboClient
                 using(Stream outStream=request.GetRequestStream())
                 {
                     outStream.Write(CombinedArr, 0, CombinedArr.Length);
-                    HttpWebResponse response=(HttpWebResponse)request.GetResponse();
-                    StreamReader reader=new StreamReader(response.GetResponseStream(), Encoding.Default);
-                    result=JsonValue.Load(reader);
+                    using(HttpWebResponse response=(HttpWebResponse)request.GetResponse())
+                    using(StreamReader reader=new StreamReader(response.GetResponseStream(), Encoding.Default))
+                        result=JsonValue.Load(reader);
                 }
             }
             catch(Exception){

@@ -70,9 +70,12 @@ namespace CarWeiboClient
 		   
 		private void btn_Actions (object sender)
 	    {
-				InvokeOnMainThread (delegate {
-					if(CheckValue()){//验证成功
+				bool valid = false;
+				InvokeOnMainThread (delegate { valid = CheckValue (); });
+				// The request runs on this worker thread; the main thread only shows its result.
+				Exception error = null;
 						    JsonValue json_reg=null;
+					if(valid){//验证成功
 						    String emailaddress=emailElement.Value;
 					    	String pwd=pwdElement.Value;
 					    	String featureid=nameElement.Value;
@@ -84,6 +87,15 @@ namespace CarWeiboClient
 						    string param = "username="+Uri.EscapeDataString(featureid)+"&email="+Uri.EscapeDataString(emailaddress)+"&password="+Uri.EscapeDataString(pwd)+"&from=iphone";
 						    try {
 						       json_reg= NetLibrary.PostData (url, param);
+						    } catch (Exception e) {
+						       error = e;
+						    }
+					}
+				InvokeOnMainThread (delegate {
+					if(valid){
+						    try {
+						       if (error != null)
+						           throw error;
 								LoginReturn lr = JsonHelper.ParseJsonToLoginReturn ((JsonObject)json_reg);
 								// Only a ret of "100" counts as success. Any other code shows the
 								// server's message instead.
@@ -156,7 +168,8 @@ namespace CarWeiboClient
 	        nameElement.Dispose();
 	        pwdElement.Dispose();
 	        confirmElement.Dispose();
-	        ca.Dispose();
+	        if (ca != null)
+	            ca.Dispose();
 		}
 	}
 }

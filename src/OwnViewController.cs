@@ -29,9 +29,13 @@ namespace CarWeiboClient
 			if(!String.IsNullOrEmpty(user.face))
 			{
 				
+				// The face is downloaded on a worker thread and shown when it arrives, if it does.
+				System.Threading.ThreadPool.QueueUserWorkItem(delegate {
 				NSUrl startUrl = NSUrl.FromString(user.face);
 			    NSData imageData = NSData.FromUrl(startUrl);
-				iv.Image = UIImage.LoadFromData(imageData);
+				if(imageData!=null)
+					InvokeOnMainThread(delegate { iv.Image = UIImage.LoadFromData(imageData); });
+				});
 				
 				this.topScroll.Frame = new RectangleF(0,0,320,95);
 				

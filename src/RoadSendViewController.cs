@@ -63,17 +63,31 @@ namespace CarWeiboClient
 
 		private void UploadPic (object state)
 		{
-			this.InvokeOnMainThread (delegate {
 				string url = "http://api.carnews.example/1/statuses/road_upload.json";
 				string pars = content + "\\=/" + user.uid + "\\=/" + lat + "\\=/" + longt + "\\=/" + "iphone" + "&";
+				byte[] image = null;
+			this.InvokeOnMainThread (delegate {
 				if (ImageView.Image == null) {
 					ca.hide ();
 					Alert.showmsg("请拍摄照片");
 					return;
 				}
-				byte[] image = GetBytes (CameraImage);
+				image = GetBytes (CameraImage);
+			});
+			if (image == null)
+				return;
+			// The upload runs on this worker thread; the main thread only shows its result.
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.PostData (url, pars, image);
+			} catch (Exception e) {
+				error = e;
+			}
+			this.InvokeOnMainThread (delegate {
 				try {
-					JsonValue json = NetLibrary.PostData (url, pars, image);
+					if (error != null)
+						throw error;
 					ca.hide ();
 					if (json ["ret"].ToString ().Replace ("\"", "") == "100") {
 						Alert.showmsg ("发布成功");

@@ -65,7 +65,7 @@ namespace CarWeiboClient
 			UIButton sendbtn = new UIButton(new RectangleF(0,0,60,29));
 		    sendbtn.SetBackgroundImage(UIImage.FromBundle("Images/send_nav"),UIControlState.Normal);
 		    // Post path: the activity indicator is shown here and is hidden in startCorLocation
-		    // when location services are off.
+		    // when location services are off, else in SendRoad once the post is answered.
 		    sendbtn.TouchUpInside += delegate {
 				ca.show();
 				issend = true;
@@ -167,6 +167,7 @@ namespace CarWeiboClient
 					try
 					{				
 						JsonValue json = NetLibrary.PostData(url,param);
+						ca.hide();
 						// ToString on a JSON string value keeps its quotes, so they are stripped
 						// before the comparison. A ret of "100" means success.
 						if (json["ret"].ToString().Replace("\"", "") == "100")
@@ -181,6 +182,7 @@ namespace CarWeiboClient
 						
 					}
 					catch(Exception){
+						ca.hide();
 						Alert.showmsg("发布失败");
 					}       
 				}	
@@ -313,8 +315,8 @@ namespace CarWeiboClient
 			
 		    public override void UpdatedLocation (CLLocationManager manager, CLLocation newLocation, CLLocation oldLocation)
 			{
-			    userController.lat = newLocation.Coordinate.Latitude.ToString();
-			    userController.longt = newLocation.Coordinate.Longitude.ToString();							
+			    userController.lat = newLocation.Coordinate.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			    userController.longt = newLocation.Coordinate.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture);							
 				// Stopped after the first fix. The flags in SendRoad cover any update that still
 				// arrives.
 				manager.StopUpdatingLocation();

@@ -32,7 +32,7 @@ namespace CarWeiboClient
 			btn_next.SetBackgroundImage(UIImage.FromBundle("Images/l_book_nav_b"),UIControlState.Highlighted);
 			btn_next.TouchUpInside+= delegate {
 				
-				string url="http://api.carnews.example/1/contacts/send_code.json";
+				string url="https://api.carnews.example/1/contacts/send_code.json";
 				string pars="uid="+user.uid+"&mobile="+txtNumber.Text.Trim();
 				try
 				{
@@ -67,7 +67,6 @@ namespace CarWeiboClient
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();
-			user=null;
 			
 			ReleaseDesignerOutlets ();
 		}

@@ -64,7 +64,8 @@ namespace CarWeiboClient
 		//上传数据
 		private void UpLoadData(object sender)
 		{
-			InvokeOnMainThread(delegate{ 
+			// The address book is read and uploaded on this worker thread; the screen is changed on
+			// the main thread.
 					            try {
 								//读取iPhone通讯录
 								string mobiles=string.Empty;
@@ -93,34 +94,36 @@ namespace CarWeiboClient
 								// Empty only when no contact has a phone number, since every
 								// number adds at least a comma.
 								if(string.IsNullOrEmpty(mobiles)){
+									InvokeOnMainThread(delegate{
 									ca.hide();
 									Alert.showmsg("您的通讯录为空!");
+									});
 									return;
 								}
-				                string param="uid="+user.uid+"&mobiles="+mobiles;				
+				                string param="uid="+user.uid+"&mobiles="+Uri.EscapeDataString(mobiles);				
 				                JsonValue json_txlbody= NetLibrary.PostData (url, param);
 				                UsersReturn suss=JsonHelper.ParseJsonToTxlUsersReturn ((JsonObject)json_txlbody);
 				
 								// Results keep the raw mobile numbers here. No contact-name
 								// substitution is done.
+								InvokeOnMainThread(delegate{
 								PhoneUsersViewController cc=new PhoneUsersViewController(user,suss.users);
 								cc.Title="搜寻结果";
 								NavigationController.PushViewController(cc,true);	
+								});
 					
 					
 								} catch (Exception e) {  
-									Alert.showmsg("上传数据失败");  
+									InvokeOnMainThread(delegate{ Alert.showmsg("上传数据失败"); });
 								}
 					            // Runs after success or a caught error. The early return above
 					            // hides the indicator itself.
-					            ca.hide();
-			        });
+					            InvokeOnMainThread(delegate{ ca.hide(); });
 		}
 		
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();
-			user = null;
 			ca.Dispose();
 			
 			ReleaseDesignerOutlets ();

@@ -75,12 +75,21 @@ namespace CarWeiboClient
 		
 		private void loadUsers(object state)
 		{  
+			// The list is fetched on this worker thread; only the table is changed on the main thread.
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.GetData(tempapi);
+			} catch (Exception e) {
+				error = e;
+			}
 			InvokeOnMainThread (delegate {
 				UsersReturn ur=new UsersReturn();
 				try{
 					TableView.Source=null;
 					TableView.ReloadData();
-					JsonValue json = NetLibrary.GetData(tempapi);
+					if (error != null)
+						throw error;
 					ur = JsonHelper.ParseJsonToUsersReturn((JsonObject)json);
 					Data_Users=ur.users;
 					this.currentTotal=ur.total_number;
@@ -231,6 +240,7 @@ namespace CarWeiboClient
 
 			void GetImage(ArroundUserCell controller, User user)
 			{
+				controller.ImageUrl=user.face as string;
 		        if (userController.Images.ContainsKey(user.face))
 				{
 			        UIImage Image = userController.Images[user.face];
@@ -238,7 +248,6 @@ namespace CarWeiboClient
 		        }
 			    else
 			    {
-					controller.ImageUrl=user.face as string;
 					ThreadPool.QueueUserWorkItem(new WaitCallback(RequestImage),controller);
 		        }
 			}
@@ -247,14 +256,20 @@ namespace CarWeiboClient
 			{
 				ArroundUserCell controller = sender as ArroundUserCell;
 				if (controller.ImageView != null) {
-					NSUrl ImageURL = NSUrl.FromString (controller.ImageUrl);
+					// The cell may be given to another user before the picture arrives: the picture
+					// is kept under the address it came from, and shown only if the cell still wants it.
+					string url = controller.ImageUrl;
+					NSUrl ImageURL = NSUrl.FromString (url);
 					NSData imageData = NSData.FromUrl (ImageURL);
+					if (imageData == null)
+						return;
 					InvokeOnMainThread (delegate {
 					UIImage image = UIImage.LoadFromData (imageData);
-					controller.ImageView.Image = image;
-					if(userController.Images.ContainsKey(controller.ImageUrl)==false)
+					if (controller.ImageUrl == url)
+						controller.ImageView.Image = image;
+					if(userController.Images.ContainsKey(url)==false)
 					{
-					userController.Images.Add (controller.ImageUrl, controller.ImageView.Image);
+					userController.Images.Add (url, image);
 					}
 				});
 			}
@@ -281,15 +296,24 @@ namespace CarWeiboClient
 			
 			private void AddNewRows(object sender)
 			{  
-				InvokeOnMainThread (delegate {
-				UITableView control=sender as UITableView;
 			 int tempnum=userController.pageNum+1;
-            try
-            {
 			string firstpart=userController.api;
 			string secondpart= "&count="+userController.pageSize.ToString()+ "&page=" + tempnum;
+			// The page is fetched on this worker thread; only the rows are changed on the main thread.
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.GetData(firstpart+secondpart);
+			} catch (Exception e) {
+				error = e;
+			}
+				InvokeOnMainThread (delegate {
+				UITableView control=sender as UITableView;
+            try
+            {
 			userController.tempapi=firstpart+secondpart;
-			JsonValue json = NetLibrary.GetData(userController.tempapi);
+			if (error != null)
+				throw error;
 			UsersReturn ur= JsonHelper.ParseJsonToUsersReturn((JsonObject)json);
 			if(ur.users!=null)
 			{
@@ -444,6 +468,7 @@ namespace CarWeiboClient
 					if(json["ret"].ToString().Replace("\"","")=="100")
 					{
 					btn_set.SetTitle("已关注",UIControlState.Normal);
+					user.is_follow="1";
 				    btn_set.SetTitleColor(UIColor.FromRGB(129,129,129),UIControlState.Normal);
 					btn_set.SetBackgroundImage(UIImage.FromBundle("Images/all_ok_nav"),UIControlState.Normal);
 					}
@@ -494,15 +519,24 @@ namespace CarWeiboClient
 			
 			private void AddNewRows(object sender)
 			{  
-				InvokeOnMainThread (delegate {
-				UITableView control=sender as UITableView;
 			 int tempnum=userController.pageNum+1;
-            try
-            {
 			string firstpart=userController.api;
 			string secondpart= "&count="+userController.pageSize.ToString()+ "&page=" + tempnum;
+			// The page is fetched on this worker thread; only the rows are changed on the main thread.
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.GetData(firstpart+secondpart);
+			} catch (Exception e) {
+				error = e;
+			}
+				InvokeOnMainThread (delegate {
+				UITableView control=sender as UITableView;
+            try
+            {
 			userController.tempapi=firstpart+secondpart;
-			JsonValue json = NetLibrary.GetData(userController.tempapi);
+			if (error != null)
+				throw error;
 			UsersReturn ur= JsonHelper.ParseJsonToUsersReturn((JsonObject)json);
 			if(ur.users!=null)
 			{
@@ -674,6 +708,7 @@ namespace CarWeiboClient
 			
 			void GetImage(ArroundUserCell controller, User user)
 			{
+				controller.ImageUrl=user.face as string;
 		        if (userController.Images.ContainsKey(user.face))
 				{
 			        UIImage Image = userController.Images[user.face];
@@ -681,7 +716,6 @@ namespace CarWeiboClient
 		        }
 			    else
 			    {
-					controller.ImageUrl=user.face as string;
 					ThreadPool.QueueUserWorkItem(new WaitCallback(RequestImage),controller);
 		        }
 			}
@@ -690,14 +724,20 @@ namespace CarWeiboClient
 			{
 				ArroundUserCell controller = sender as ArroundUserCell;
 				if (controller.ImageView != null) {
-					NSUrl ImageURL = NSUrl.FromString (controller.ImageUrl);
+					// The cell may be given to another user before the picture arrives: the picture
+					// is kept under the address it came from, and shown only if the cell still wants it.
+					string url = controller.ImageUrl;
+					NSUrl ImageURL = NSUrl.FromString (url);
 					NSData imageData = NSData.FromUrl (ImageURL);
+					if (imageData == null)
+						return;
 					InvokeOnMainThread (delegate {
 					UIImage image = UIImage.LoadFromData (imageData);
-					controller.ImageView.Image = image;
-					if(userController.Images.ContainsKey(controller.ImageUrl)==false)
+					if (controller.ImageUrl == url)
+						controller.ImageView.Image = image;
+					if(userController.Images.ContainsKey(url)==false)
 					{
-					userController.Images.Add (controller.ImageUrl, controller.ImageView.Image);
+					userController.Images.Add (url, image);
 					}
 				});
 			}
@@ -723,15 +763,24 @@ namespace CarWeiboClient
 			
 			private void AddNewRows(object sender)
 			{  
-				InvokeOnMainThread (delegate {
-				UITableView control=sender as UITableView;
 			 int tempnum=userController.pageNum+1;
-            try
-            {
 			string firstpart=userController.api;
 			string secondpart= "&count="+userController.pageSize.ToString()+ "&page=" + tempnum;
+			// The page is fetched on this worker thread; only the rows are changed on the main thread.
+			JsonValue json = null;
+			Exception error = null;
+			try {
+				json = NetLibrary.GetData(firstpart+secondpart);
+			} catch (Exception e) {
+				error = e;
+			}
+				InvokeOnMainThread (delegate {
+				UITableView control=sender as UITableView;
+            try
+            {
 			userController.tempapi=firstpart+secondpart;
-			JsonValue json = NetLibrary.GetData(userController.tempapi);
+			if (error != null)
+				throw error;
 			UsersReturn ur= JsonHelper.ParseJsonToUsersReturn((JsonObject)json);
 			if(ur.users!=null)
 			{

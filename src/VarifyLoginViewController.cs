@@ -44,9 +44,8 @@ namespace CarWeiboClient
 			UIButton btnNavBack = new UIButton(new System.Drawing.RectangleF(0,0,50,29));
 			btnNavBack.SetBackgroundImage(UIImage.FromBundle("Images/back_nav"), UIControlState.Normal);
 			btnNavBack.TouchUpInside += delegate(object c,EventArgs e) {
-				// Back pushes a new TabMainScreen instead of popping.
-				TabMainScreen tabmsc = new TabMainScreen(ref user);
-				this.NavigationController.PushViewController(tabmsc,true);
+				// Back pops to the screen that opened this one.
+				this.NavigationController.PopViewControllerAnimated(true);
 			};
 			UIBarButtonItem item = new UIBarButtonItem(btnNavBack);
 			NavigationItem.SetLeftBarButtonItem(item, true);
@@ -96,9 +95,10 @@ namespace CarWeiboClient
 						if(string.IsNullOrEmpty(numbers))
 						{
 							Alert.showmsg("您的通讯录为空!");
+							return;
 						}
 						// The trailing comma from the loop is still on the end of mobiles.
-						string param = "uid="+user.uid+"&mobiles="+numbers;
+						string param = "uid="+user.uid+"&mobiles="+Uri.EscapeDataString(numbers);
 								
 						JsonValue json =NetLibrary.PostData(url,param);
 								
@@ -161,7 +161,6 @@ namespace CarWeiboClient
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();
-			user = null;
 			ReleaseDesignerOutlets ();
 		}
 		public override void ViewWillAppear (bool animated)

@@ -38,8 +38,8 @@ namespace CarWeiboClient
 					Alert.showmsg("请输入验证码.");
 					return;
 				}
-				string url="http://api.carnews.example/1/contacts/verify_code.json";
-				string pars="uid="+this.user.uid+"&vcode="+txtCode.Text.Trim();
+				string url="https://api.carnews.example/1/contacts/verify_code.json";
+				string pars="uid="+Uri.EscapeDataString(this.user.uid)+"&vcode="+Uri.EscapeDataString(txtCode.Text.Trim());
 				try
 				{
 					JsonValue jv=NetLibrary.PostData(url,pars);
@@ -74,7 +74,6 @@ namespace CarWeiboClient
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();
-			user=null;
 			
 			ReleaseDesignerOutlets ();
 		}

@@ -116,12 +116,15 @@ namespace CarWeiboClient
 		/// </summary>
 		private void LoadUsers(object state)
 		{
-			InvokeOnMainThread(delegate{ 
+			// The address book is read and uploaded on this worker thread; the screen is changed on
+			// the main thread.
 				 if(fromLogin){
+					InvokeOnMainThread(delegate{ 
 				    ca.hide();	
 				    StartSearchNumbers selectNumber=new StartSearchNumbers(user);
 					selectNumber.Title="手机通讯录匹配";
 					NavigationController.PushViewController(selectNumber,true);	
+					});
 		     	}else{
 				  try {
 					//读取iPhone通讯录
@@ -158,11 +161,13 @@ namespace CarWeiboClient
 					string url="https://api.carsite.example/1/contacts/get_mobile_user.json";
 					// Empty only when no contact has any phone number.
 					if(string.IsNullOrEmpty(mobiles)){
+						InvokeOnMainThread(delegate{
 						ca.hide();
 						Alert.showmsg("您的通讯录为空!");
+						});
 						return;
 					}
-					string param="uid="+user.uid+"&mobiles="+mobiles;					
+					string param="uid="+user.uid+"&mobiles="+Uri.EscapeDataString(mobiles);					
 				     JsonValue json_txlbody= NetLibrary.PostData (url, param);
 				     UsersReturn suss=JsonHelper.ParseJsonToTxlUsersReturn((JsonObject)json_txlbody);					
 					 //用通讯录中的姓名替换手机号
@@ -173,21 +178,23 @@ namespace CarWeiboClient
 						  suss.users[i].mobile= TxlUsers[suss.users[i].mobile];
 						}			  
 					}
+					 InvokeOnMainThread(delegate{
 				     ca.hide();
 					  PhoneUsersViewController cc=new PhoneUsersViewController(user,suss.users);
 					  cc.Title="搜寻结果";
 					  NavigationController.PushViewController(cc,true);	
+					 });
 				} catch (Exception e) {  
+					InvokeOnMainThread(delegate{
 					ca.hide();//关闭对话框
 					Alert.showmsg("网络连接失败");
+					});
 				}				
 	     	}									
-			 });	
 		}
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();		
-			user = null;
 			
 			ReleaseDesignerOutlets ();
 		}

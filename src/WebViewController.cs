@@ -43,10 +43,14 @@ namespace CarWeiboClient
 			webview.LoadStarted +=delegate(object c,EventArgs e) {
 				activity.StartAnimating();
 				// The status-bar network indicator is app-wide. It is switched on here and off in
-				// LoadFinished.
+				// LoadFinished or LoadError.
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = true;
 			};
 			webview.LoadFinished+= delegate(object c,EventArgs e) {
+				activity.StopAnimating();
+				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
+			};
+			webview.LoadError+= delegate {
 				activity.StopAnimating();
 				UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
 			};

@@ -43,6 +43,9 @@ namespace CarWeiboClient.Tests
 		{
 			using (var phone = Phone.With ("alice", "bob", "carl")) {
 				phone.LogIn ("carl");
+				phone.Do ("tap 找朋友", "tap 附近的人");
+				phone.Shows ("定位服务尚未开启!");
+				Assert.DoesNotContain ("(working...)", phone.Do ("alert 0"));
 				phone.Write ("location.txt", "31.0,121.0");
 				phone.Do ("tap 找朋友", "tap 附近的人");
 				phone.Shows ("ArroundViewController", "bar: 附近的人");

@@ -37,14 +37,15 @@ namespace CarWeiboClient.Tests
 		public string Launch ()
 		{
 			typeof (AppDelegate).ToString (); // loads the app, where the shell finds the delegate
-			return Screen = TouchShell.Launch ("AppDelegate");
+			Assert.DoesNotContain ("!! ", Screen = TouchShell.Launch ("AppDelegate"));
+			return Screen;
 		}
 
-		// Runs each command in turn and gives the last screen.
+		// Runs each command in turn and gives the last screen; the app must not crash on any.
 		public string Do (params string [] commands)
 		{
 			foreach (var command in commands)
-				Screen = TouchShell.Do (command);
+				Assert.DoesNotContain ("!! ", Screen = TouchShell.Do (command));
 			return Screen;
 		}
 

@@ -15,6 +15,9 @@ namespace CarWeiboClient.Tests
 				phone.Do ("edit " + phone.Item ("(edit: insert)"));
 				phone.Do ("edit " + phone.Item ("(edit: insert)"));
 				phone.Shows ("\"未命名\"");
+				phone.Do ("edit " + phone.Item ("(edit: delete)"));
+				phone.Do ("edit " + phone.Item ("(edit: insert)"));
+				Assert.Equal (2, phone.Screen.Split ("field \"未命名\"").Length - 1);
 				phone.Do ("edit " + phone.Item ("(edit: delete)"), "tap 完成");
 				phone.Shows ("MainScreenViewController", "row 未命名");
 				phone.Launch ();
@@ -41,7 +44,7 @@ namespace CarWeiboClient.Tests
 		}
 
 		[Fact]
-		public void AMissingPictureIsReported ()
+		public void AMissingPictureIsReportedAndLeavesNothingToSaveOrBreak ()
 		{
 			using (var phone = Phone.SignedIn ()) {
 				var face = phone.Saved ("face");
@@ -49,6 +52,10 @@ namespace CarWeiboClient.Tests
 				phone.Launch ();
 				phone.Do ("tap 查看头像");
 				phone.Shows ("网络不稳定或图片不存在。", "DoubleZoom");
+				phone.Do ("alert 0", "tap 保存");
+				Assert.False (Directory.Exists (Path.Combine (phone.Home, "photos")));
+				phone.Do ("tap 返回", "tap 找朋友");
+				phone.Shows ("FriendController", "row alice");
 			}
 		}
 

@@ -54,6 +54,9 @@ namespace CarWeiboClient.Tests
 				phone.Shows ("MainScreenViewController", "tab 找朋友");
 				phone.Do ("tap 找朋友", "tap 通讯录");
 				phone.Shows ("PhoneUsersViewController", "bob  WangFang");
+				phone.Write ("contacts.txt", "Wang;;Fang;+86 138 0000 0002\n");
+				phone.Do ("tap back", "tap 通讯录");
+				phone.Shows ("PhoneUsersViewController", "bob  WangFang");
 			}
 		}
 

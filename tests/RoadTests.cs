@@ -33,12 +33,17 @@ namespace CarWeiboClient.Tests
 		}
 
 		[Fact]
-		public void ReportWithLocationOffIsRefused ()
+		public void ReportWithLocationOffOrTheServiceDownIsRefused ()
 		{
 			using (var phone = Phone.SignedIn ()) {
 				phone.Do ("tap 报告路况", "seg segState 2", "tap send_nav");
 				phone.Shows ("定位服务尚未开启!", "RoadStateViewController");
 				Assert.Empty (phone.Service.Statuses);
+				phone.Write ("location.txt", "39.9,116.4");
+				phone.Service.Stop ();
+				phone.Do ("alert 0", "tap send_nav");
+				phone.Shows ("发布失败", "RoadStateViewController");
+				Assert.DoesNotContain ("(working...)", phone.Do ("alert 0"));
 			}
 		}
 

@@ -77,7 +77,7 @@ public class Server
 		{
 			if (x == "") continue;
 			int i = x.IndexOf('=');
-			args[Uri.UnescapeDataString(i < 0 ? x : x[..i])] = Uri.UnescapeDataString(i < 0 ? "" : x[(i + 1)..]);
+			args[WebUtility.UrlDecode(i < 0 ? x : x[..i])] = WebUtility.UrlDecode(i < 0 ? "" : x[(i + 1)..]);
 		}
 	}
 

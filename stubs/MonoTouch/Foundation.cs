@@ -228,7 +228,8 @@ namespace MonoTouch.Foundation
 
 		public string StringForKey (string key)
 		{
-			return values.TryGetValue (key, out var v) ? v : null;
+			lock (values) // thread-safe, as on iOS
+				return values.TryGetValue (key, out var v) ? v : null;
 		}
 
 		public bool BoolForKey (string key)
@@ -238,9 +239,11 @@ namespace MonoTouch.Foundation
 
 		public void SetString (string value, string key)
 		{
-			values [key] = value;
-			Directory.CreateDirectory (Device.Home);
-			File.WriteAllText (file, JsonSerializer.Serialize (values));
+			lock (values) {
+				values [key] = value;
+				Directory.CreateDirectory (Device.Home);
+				File.WriteAllText (file, JsonSerializer.Serialize (values));
+			}
 		}
 
 		public void SetBool (bool value, string key)

@@ -17,7 +17,8 @@ namespace MonoTouch.UIKit
 	{
 		static readonly Queue<Action> queue = new Queue<Action> ();
 		internal static Thread Thread;
-		internal static TextWriter Log = Console.Out;
+		// What the main thread threw, as an app crash; the shell prints it above the next screen.
+		internal static readonly StringBuilder Crashes = new StringBuilder ();
 		static int idle;
 
 		class Context : SynchronizationContext
@@ -37,6 +38,7 @@ namespace MonoTouch.UIKit
 		{
 			lock (queue)
 				queue.Clear ();
+			Crashes.Clear ();
 			Thread = Thread.CurrentThread;
 			idle = Enumerable.Range (0, 5).Min (_ => {
 				Thread.Sleep (2);
@@ -89,7 +91,7 @@ namespace MonoTouch.UIKit
 					try {
 						next ();
 					} catch (Exception e) {
-						Log.WriteLine ("!! " + e);
+						Crashes.AppendLine ("!! " + e);
 					}
 				} else
 					calm = Busy () ? 0 : calm + 1;
@@ -194,7 +196,9 @@ namespace MonoTouch.UIKit
 				MainLoop.RunUntilQuiet ();
 				screen = Draw ();
 			}
-			return screen.ToString ();
+			var crashes = MainLoop.Crashes.ToString ();
+			MainLoop.Crashes.Clear ();
+			return crashes + screen;
 		}
 
 		static string Run (string command)

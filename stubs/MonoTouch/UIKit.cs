@@ -657,12 +657,13 @@ namespace MonoTouch.UIKit
 		}
 	}
 
-	// Fetches the page in the background; nothing is rendered but its address.
+	// Fetches the page in the background (LoadFinished, or LoadError when it cannot be had);
+	// nothing is rendered but its address.
 	public class UIWebView : UIView
 	{
 		string url, state;
 
-		public event EventHandler LoadStarted, LoadFinished;
+		public event EventHandler LoadStarted, LoadFinished, LoadError;
 
 		public void LoadRequest (NSUrlRequest request)
 		{
@@ -673,7 +674,7 @@ namespace MonoTouch.UIKit
 				var data = NSData.FromUrl (request.Url);
 				MainLoop.Post (() => {
 					state = data == null ? "failed to load" : "loaded, " + data.Length + " bytes";
-					LoadFinished?.Invoke (this, EventArgs.Empty);
+					(data == null ? LoadError : LoadFinished)?.Invoke (this, EventArgs.Empty);
 				});
 			});
 		}
