@@ -92,6 +92,7 @@ namespace CarWeiboClient
 		
 		private void ReleaseDesignerOutlets ()
 		{	
+			ImageScroll = null;
 		}
 		
 		[Outlet]

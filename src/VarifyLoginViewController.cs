@@ -165,6 +165,7 @@ namespace CarWeiboClient
 		}
 		public override void ViewWillAppear (bool animated)
 		{
+			base.ViewWillAppear (animated);
 			NavigationController.NavigationBarHidden = false;
 		}
 		
@@ -172,6 +173,9 @@ namespace CarWeiboClient
 		
 		private void ReleaseDesignerOutlets ()
 		{	
+			txtNumber = null;
+			btnNext = null;
+			btnComplerte = null;
 		}
 		
 		[Outlet]
