@@ -34,8 +34,8 @@ namespace CarWeiboClient
 						user.series = seriesElement.Value;
 						NavigationController.PopToViewController (NavigationController.ViewControllers.First (c => c is LoginViewController), true);
 					}
-				} catch (Exception) {
-					Alert.showmsg ("连接超时，请稍候重试");
+				} catch (Exception e) {
+					Alert.showmsg (e is System.Net.WebException ? "连接超时，请稍候重试" : "获取数据失败");
 				}
 			};
 			NavigationItem.SetRightBarButtonItem (done, true);

@@ -490,7 +490,7 @@ namespace CarWeiboClient
 				try {
 					//获取手机通讯花名册
 					string mobiles =string.Empty;
-					MonoTouch.AddressBook.ABAddressBook ABook = new MonoTouch.AddressBook.ABAddressBook();
+					using MonoTouch.AddressBook.ABAddressBook ABook = new MonoTouch.AddressBook.ABAddressBook();
 					MonoTouch.AddressBook.ABPerson[] AbPerson =ABook.GetPeople();
 					
 					foreach(MonoTouch.AddressBook.ABPerson person in AbPerson)

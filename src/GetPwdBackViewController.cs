@@ -23,8 +23,8 @@ namespace CarWeiboClient
 					string url = "http://api.carowners.example/1/account/find_password.json";
 					SystemReturn sr = JsonHelper.ParseJsonToSystemReturn ((JsonObject)NetLibrary.PostData (url, "email=" + Uri.EscapeDataString (emailElement.Value)));
 					Alert.showmsg (sr.msg);
-				} catch (Exception) {
-					Alert.showmsg ("连接超时，请稍候重试");
+				} catch (Exception e) {
+					Alert.showmsg (e is System.Net.WebException ? "连接超时，请稍候重试" : "获取数据失败");
 				}
 			};
 			NavigationItem.SetRightBarButtonItem (next, true);

@@ -91,9 +91,9 @@ namespace CarWeiboClient
 										} else {
 												Alert.showmsg (lr.mgs);
 										}
-								} catch (Exception) {
+								} catch (Exception e) {
 										ca.hide ();
-										Alert.showmsg ("连接超时，请稍候重试");
+										Alert.showmsg (e is System.Net.WebException ? "连接超时，请稍候重试" : "获取数据失败");
 								}
 						});
 				}

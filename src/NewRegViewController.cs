@@ -115,7 +115,7 @@ namespace CarWeiboClient
 									Alert.showmsg(lr.mgs);//提示信息
 								}								
 						    } catch (Exception e) {  
-								Alert.showmsg("连接超时，请稍候重试");  
+								Alert.showmsg(e is System.Net.WebException ? "连接超时，请稍候重试" : "获取数据失败");  
 							} 
 				    }
 					// This runs on every path, including failed validation and caught errors, so

@@ -39,6 +39,21 @@ namespace CarWeiboClient
 
 		private void ReleaseDesignerOutlets ()
 		{
+			cell = null;
+			btn_sculpture = null;
+			labtime = null;
+			labName = null;
+			labContent = null;
+			labTContent = null;
+			ContentView = null;
+			labfrom = null;
+			lab_transmit = null;
+			lab_comments = null;
+			icon_location = null;
+			icon_image = null;
+			labgeo = null;
+			ImageView = null;
+			ImageV = null;
 		}
 
 		[MonoTouch.Foundation.Outlet]

@@ -479,7 +479,11 @@ namespace CarWeiboClient
 				}
 				}
 				};
-				buttons.Add(btn_set);
+				// One button a row: the one that row showed before is in a cell no longer shown.
+				if(indexPath.Row<buttons.Count)
+					buttons[indexPath.Row]=btn_set;
+				else
+					buttons.Add(btn_set);
 				cell.AddSubview(btn_set);
 				}
 				else

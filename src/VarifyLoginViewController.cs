@@ -68,7 +68,7 @@ namespace CarWeiboClient
 					{							
 						#region searching from addresslist
 						string numbers = string.Empty;
-						ABAddressBook book = new ABAddressBook();
+						using ABAddressBook book = new ABAddressBook();
 						ABPerson[] people = book.GetPeople();
 						foreach(ABPerson person in people)
 						{

@@ -129,7 +129,7 @@ namespace CarWeiboClient
 				  try {
 					//读取iPhone通讯录
 					string mobiles=string.Empty;
-					ABAddressBook book=new ABAddressBook();
+					using ABAddressBook book=new ABAddressBook();
 					ABPerson[] people=book.GetPeople();
 					foreach(ABPerson person in people)
 					{

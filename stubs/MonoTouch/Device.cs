@@ -99,8 +99,13 @@ namespace MonoTouch.AddressBook
 	}
 
 	// contacts.txt: a contact a line, "last;middle;first;phone;phone..."; an empty name is absent.
-	public class ABAddressBook
+	public class ABAddressBook : IDisposable
 	{
+		// The book is a file read at GetPeople, so there is nothing held to release.
+		public void Dispose ()
+		{
+		}
+
 		public ABPerson [] GetPeople ()
 		{
 			var file = MonoTouch.UIKit.Device.PathOf ("contacts.txt");
