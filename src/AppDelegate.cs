@@ -15,11 +15,11 @@ namespace CarWeiboClient
         private UINavigationController MainNav;
         private LoginViewController login;
         private TabMainScreen tab;
-        public static bool firetLogin;
+        public static bool firstLogin;
 
         public override bool FinishedLaunching(UIApplication app, NSDictionary options)
         {
-            firetLogin =false;
+            firstLogin =false;
             window=new UIWindow(UIScreen.MainScreen.Bounds);
             MainNav=new UINavigationController();
             MainNav.NavigationBarHidden=true;
@@ -30,13 +30,13 @@ namespace CarWeiboClient
                 // The flag is saved before the intro is pushed, so the intro shows on the first
                 // launch only, even if that launch is cut short.
                 NSUserDefaults.StandardUserDefaults.SetBool(true, "used");
-                firetLogin = true;
-                FirstUsingViewController login = new FirstUsingViewController();
-                MainNav.PushViewController(login, true);
+                firstLogin = true;
+                FirstUsingViewController intro = new FirstUsingViewController();
+                MainNav.PushViewController(intro, true);
             }
             else if (NSUserDefaults.StandardUserDefaults.BoolForKey("isLogin"))
             {
-                firetLogin=false;
+                firstLogin=false;
                 // Rebuilds the signed-in user from these saved keys; a key that was never saved
                 // yields null.
                 User user=new User
@@ -53,7 +53,7 @@ namespace CarWeiboClient
                 MainNav.PushViewController(tab, true);
             }
             else{
-                firetLogin=true;
+                firstLogin=true;
                 login=new LoginViewController();
                 MainNav.PushViewController(login, true);
             }

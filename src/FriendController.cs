@@ -63,7 +63,7 @@ namespace CarWeiboClient
 			}
 		}
 		List<User> Data_Users;
-		class CommentDataSource : UITableViewSource
+		class SearchUserDataSource : UITableViewSource
 		{
 			private FriendController userController { get; set; }
 			
@@ -72,7 +72,7 @@ namespace CarWeiboClient
 			private UIImage PlaceholderImage { get; set; }
 
 			Boolean isadding;
-			public CommentDataSource (FriendController controller) {
+			public SearchUserDataSource (FriendController controller) {
 				userController = controller;				
 				PlaceholderImage = UIImage.FromFile("Images/nohead_img.png");
 				cellcontrollers = new Dictionary<Int32, SearchUserCell>();
@@ -331,7 +331,7 @@ namespace CarWeiboClient
 
 			Section first = new Section(searchBar);
 				
-			first.Add (new StyledStringElement ("附近的人",startLoaction){
+			first.Add (new StyledStringElement ("附近的人",startLocation){
 				Accessory = UITableViewCellAccessory.DisclosureIndicator, 
 				Image =UIImage.FromBundle("Images/img_fj"),
 				Font = UIFont.FromName("Helvetica",18)
@@ -369,9 +369,9 @@ namespace CarWeiboClient
 			};
 			
 			
-			String systempVersion = UIDevice.CurrentDevice.SystemVersion.Substring(0,1);
+			String systemVersion = UIDevice.CurrentDevice.SystemVersion.Substring(0,1);
 						
-			if(systempVersion != "4")
+			if(systemVersion != "4")
 			{
 				toolbar.SetBackgroundImage(UIImage.FromBundle("Images/title_back"),UIToolbarPosition.Any,UIBarMetrics.Default);	
 			}else
@@ -438,7 +438,7 @@ namespace CarWeiboClient
 		
 		
 		//Start GPS
-		private void startLoaction ()
+		private void startLocation ()
 		{
 			ca.show ();
 			
@@ -478,22 +478,22 @@ namespace CarWeiboClient
 
 			
 			ca.show ();
-			ThreadPool.QueueUserWorkItem (new WaitCallback(NavigateToUserDetail), null);	
+			ThreadPool.QueueUserWorkItem (new WaitCallback(MatchContacts), null);	
 			
 		}
 		Dictionary<string,string> TxlUsers;
 		
-		private void NavigateToUserDetail (object state)
+		private void MatchContacts (object state)
 		{
 			// The address book is read and uploaded on this worker thread; the screen is changed on
 			// the main thread.
 				try {
 					//获取手机通讯花名册
 					string mobiles =string.Empty;
-					using MonoTouch.AddressBook.ABAddressBook ABook = new MonoTouch.AddressBook.ABAddressBook();
-					MonoTouch.AddressBook.ABPerson[] AbPerson =ABook.GetPeople();
+					using MonoTouch.AddressBook.ABAddressBook book = new MonoTouch.AddressBook.ABAddressBook();
+					MonoTouch.AddressBook.ABPerson[] people =book.GetPeople();
 					
-					foreach(MonoTouch.AddressBook.ABPerson person in AbPerson)
+					foreach(MonoTouch.AddressBook.ABPerson person in people)
 					{
 						MonoTouch.AddressBook.ABMultiValue<string> phoneNums = person.GetPhones();
 						if(phoneNums.Count>0)
@@ -674,7 +674,7 @@ namespace CarWeiboClient
 				
 				Data_Users = ret.users;									
 				
-				CommentDataSource ds = new CommentDataSource(this);
+				SearchUserDataSource ds = new SearchUserDataSource(this);
 				
 				tableView.Source = ds;
 				
@@ -690,8 +690,8 @@ namespace CarWeiboClient
 		{			
 			
 		}
-		//for Bugde Number
-		public void GetBudgeValue (string Visits, string Fans)
+		//for Badge Number
+		public void SetBadgeValue (string Visits, string Fans)
 		{
 			if(Visits!="0")
 			{

@@ -26,7 +26,7 @@ namespace CarWeiboClient
 
 		public static LoginReturn ParseJsonToLoginReturn (JsonObject json)
 		{
-			LoginReturn lr = new LoginReturn { ret = Get (json, "ret"), mgs = Get (json, "msg"), errcode = Get (json, "errcode") };
+			LoginReturn lr = new LoginReturn { ret = Get (json, "ret"), msg = Get (json, "msg"), errcode = Get (json, "errcode") };
 			if (json.ContainsKey ("user"))
 				lr.user = ParseUser (json ["user"]);
 			return lr;
@@ -34,7 +34,7 @@ namespace CarWeiboClient
 
 		public static UserInfoReturn ParseJsonToUserInfoReturn (JsonObject json)
 		{
-			UserInfoReturn ur = new UserInfoReturn { ret = Get (json, "ret"), mgs = Get (json, "msg"), errcode = Get (json, "errcode") };
+			UserInfoReturn ur = new UserInfoReturn { ret = Get (json, "ret"), msg = Get (json, "msg"), errcode = Get (json, "errcode") };
 			if (json.ContainsKey ("user"))
 				ur.user = ParseUser (json ["user"]);
 			return ur;

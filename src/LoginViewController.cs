@@ -89,7 +89,7 @@ namespace CarWeiboClient
 												TabMainScreen tm = new TabMainScreen (ref lr.user);
 												this.NavigationController.PushViewController (tm, true);
 										} else {
-												Alert.showmsg (lr.mgs);
+												Alert.showmsg (lr.msg);
 										}
 								} catch (Exception e) {
 										ca.hide ();

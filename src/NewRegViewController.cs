@@ -78,13 +78,13 @@ namespace CarWeiboClient
 					if(valid){//验证成功
 						    String emailaddress=emailElement.Value;
 					    	String pwd=pwdElement.Value;
-					    	String featureid=nameElement.Value;
+					    	String username=nameElement.Value;
 					    	string url = "https://api.carsite.example/1/account/create.json?";//用户注册					   
 					    
 						    // Each value is percent-escaped so that & or = inside a field cannot
 						    // split the form body. For example, a password "a&b" is sent as
 						    // "a%26b".
-						    string param = "username="+Uri.EscapeDataString(featureid)+"&email="+Uri.EscapeDataString(emailaddress)+"&password="+Uri.EscapeDataString(pwd)+"&from=iphone";
+						    string param = "username="+Uri.EscapeDataString(username)+"&email="+Uri.EscapeDataString(emailaddress)+"&password="+Uri.EscapeDataString(pwd)+"&from=iphone";
 						    try {
 						       json_reg= NetLibrary.PostData (url, param);
 						    } catch (Exception e) {
@@ -112,7 +112,7 @@ namespace CarWeiboClient
 									cpv.Title="个人资料填写";
 									NavigationController.PushViewController(cpv,true);																		
 								} else {
-									Alert.showmsg(lr.mgs);//提示信息
+									Alert.showmsg(lr.msg);//提示信息
 								}								
 						    } catch (Exception e) {  
 								Alert.showmsg(e is System.Net.WebException ? "连接超时，请稍候重试" : "获取数据失败");  
@@ -134,9 +134,9 @@ namespace CarWeiboClient
 					Alert.showmsg("请输入正确的邮箱地址");
 					return false;
 			 }
-			 String featureid=nameElement.Value;
+			 String username=nameElement.Value;
 			 
-			 if(string.IsNullOrEmpty(featureid)){
+			 if(string.IsNullOrEmpty(username)){
 					Alert.showmsg("用户名不能为空");
 					return false;
 			 }

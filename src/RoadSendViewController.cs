@@ -167,24 +167,24 @@ namespace CarWeiboClient
 				UIView buttom = new UIView (new RectangleF (0, 428, 320, 52));
 
 				buttom.BackgroundColor = UIColor.FromPatternImage (UIImage.FromBundle ("Images/P_back"));
-				UIButton btn_1 = new UIButton (UIButtonType.Custom);
+				UIButton btn_close = new UIButton (UIButtonType.Custom);
 
-				btn_1.Frame = new RectangleF (1 + 8, 7 + 1, 35, 35);
-				btn_1.SetBackgroundImage (UIImage.FromBundle ("Images/P_close_a"), UIControlState.Normal);
-				btn_1.SetBackgroundImage (UIImage.FromBundle ("Images/P_close_b"), UIControlState.Highlighted);
-				btn_1.TouchUpInside += delegate {
+				btn_close.Frame = new RectangleF (1 + 8, 7 + 1, 35, 35);
+				btn_close.SetBackgroundImage (UIImage.FromBundle ("Images/P_close_a"), UIControlState.Normal);
+				btn_close.SetBackgroundImage (UIImage.FromBundle ("Images/P_close_b"), UIControlState.Highlighted);
+				btn_close.TouchUpInside += delegate {
 					userViewController.dismis ();
 				};
-				buttom.AddSubview (btn_1);
+				buttom.AddSubview (btn_close);
 
-				UIButton btn_2 = new UIButton (UIButtonType.Custom);
-				btn_2.Frame = new RectangleF (104, 7 + 1, 113, 35);
-				btn_2.SetBackgroundImage (UIImage.FromBundle ("Images/PC_nav_a"), UIControlState.Normal);
-				btn_2.SetBackgroundImage (UIImage.FromBundle ("Images/PC_nav_b"), UIControlState.Highlighted);
-				btn_2.TouchUpInside += delegate {
+				UIButton btn_take = new UIButton (UIButtonType.Custom);
+				btn_take.Frame = new RectangleF (104, 7 + 1, 113, 35);
+				btn_take.SetBackgroundImage (UIImage.FromBundle ("Images/PC_nav_a"), UIControlState.Normal);
+				btn_take.SetBackgroundImage (UIImage.FromBundle ("Images/PC_nav_b"), UIControlState.Highlighted);
+				btn_take.TouchUpInside += delegate {
 					userViewController.picker.TakePicture ();
 				};
-				buttom.AddSubview (btn_2);
+				buttom.AddSubview (btn_take);
 
 				this.AddSubview (buttom);
 			}

@@ -96,7 +96,7 @@ namespace CarWeiboClient
 					case 2:
 						labReason.Hidden = true;
 						reason = string.Empty;
-						pickerDeriction.Model = new ListBoxModel2(this); 
+						pickerDeriction.Model = new DirectionListBoxModel(this); 
 						State = "畅通";
 						break;
 				}
@@ -268,7 +268,7 @@ namespace CarWeiboClient
             }
 		}
 		
-		class ListBoxModel2 : UIPickerViewModel
+		class DirectionListBoxModel : UIPickerViewModel
 		{
 			RoadStateViewController userController;
 
@@ -278,7 +278,7 @@ namespace CarWeiboClient
 			/// </summary>
 			private List<string> data = new List<string>() { "不清楚方向","东-->西","西-->东","南-->北","北-->南","双方向" };
 
-			public ListBoxModel2(RoadStateViewController view)
+			public DirectionListBoxModel(RoadStateViewController view)
 			{
 				userController = view;
 			}

@@ -60,8 +60,8 @@ namespace CarWeiboClient
 			{
 				NavigationController.PopViewControllerAnimated(true);
 			};
-			UIBarButtonItem leftleft=new UIBarButtonItem(leftbtn);
-			this.NavigationItem.SetLeftBarButtonItem(leftleft,true);
+			UIBarButtonItem leftItem=new UIBarButtonItem(leftbtn);
+			this.NavigationItem.SetLeftBarButtonItem(leftItem,true);
 		}
 		
 		public override void ViewDidUnload ()

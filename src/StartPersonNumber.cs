@@ -34,27 +34,27 @@ namespace CarWeiboClient
 			// The skip button is offered only when the constructor got doLogin true; it jumps
 			// straight to the tabbed main screen with the same user.
 			if(isLogin){
-				UIButton btn1 = new UIButton (new RectangleF (0,0,60,29));
-				btn1.SetBackgroundImage(UIImage.FromBundle("Images/skip_nav"),UIControlState.Normal);
-				btn1.TouchUpInside += delegate{
+				UIButton btnSkip = new UIButton (new RectangleF (0,0,60,29));
+				btnSkip.SetBackgroundImage(UIImage.FromBundle("Images/skip_nav"),UIControlState.Normal);
+				btnSkip.TouchUpInside += delegate{
 					TabMainScreen tabMainScreen = new TabMainScreen(ref user);
 					NavigationController.PushViewController (tabMainScreen,true);
 				};
-				UIBarButtonItem baritem1 = new UIBarButtonItem(btn1);
-				this.NavigationItem.SetRightBarButtonItem(baritem1,true);
+				UIBarButtonItem skipItem = new UIBarButtonItem(btnSkip);
+				this.NavigationItem.SetRightBarButtonItem(skipItem,true);
 
 			}
 
 			btn_send.SetBackgroundImage(UIImage.FromBundle("Images/enable_nav_a"),UIControlState.Normal);
 			btn_send.SetBackgroundImage(UIImage.FromBundle("Images/enable_nav_b"),UIControlState.Highlighted);
 			
-			UIButton btn2 = new UIButton (new RectangleF (0,0,50,29));
-			btn2.SetBackgroundImage(UIImage.FromBundle("Images/back_nav"),UIControlState.Normal);
-			btn2.TouchUpInside += delegate {
+			UIButton btnBack = new UIButton (new RectangleF (0,0,50,29));
+			btnBack.SetBackgroundImage(UIImage.FromBundle("Images/back_nav"),UIControlState.Normal);
+			btnBack.TouchUpInside += delegate {
 				NavigationController.PopViewControllerAnimated(true);
 			};
-			UIBarButtonItem baritem2 = new UIBarButtonItem(btn2);
-			this.NavigationItem.SetLeftBarButtonItem(baritem2,true);
+			UIBarButtonItem backItem = new UIBarButtonItem(btnBack);
+			this.NavigationItem.SetLeftBarButtonItem(backItem,true);
 			
 			// A fresh alert is built on every tap.
 			btn_send.TouchUpInside += delegate {

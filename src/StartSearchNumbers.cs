@@ -35,15 +35,15 @@ namespace CarWeiboClient
 		{
 			base.ViewDidLoad ();	
 			//导航条回退，前进按钮
-			UIButton btnsq = new UIButton(new RectangleF(0, 0, 60,29));
-			btnsq.SetBackgroundImage( UIImage.FromBundle("Images/skip_nav"), UIControlState.Normal);
+			UIButton btnSkip = new UIButton(new RectangleF(0, 0, 60,29));
+			btnSkip.SetBackgroundImage( UIImage.FromBundle("Images/skip_nav"), UIControlState.Normal);
 			// Skip opens the main tab screen without matching.
-			btnsq.TouchUpInside +=  delegate {				
+			btnSkip.TouchUpInside +=  delegate {				
 				//加载首页				
 			    TabMainScreen  mt=new TabMainScreen(ref user);
 	            NavigationController.PushViewController(mt,true);
 			};
-			UIBarButtonItem rg_off = new UIBarButtonItem(btnsq);
+			UIBarButtonItem rg_off = new UIBarButtonItem(btnSkip);
 			NavigationItem.SetRightBarButtonItem (rg_off, true);
 			UIButton btnBack = new UIButton(new RectangleF(0, 0, 50,29));
 			btnBack.SetBackgroundImage( UIImage.FromBundle("Images/back_nav"), UIControlState.Normal);
@@ -102,12 +102,12 @@ namespace CarWeiboClient
 								}
 				                string param="uid="+user.uid+"&mobiles="+Uri.EscapeDataString(mobiles);				
 				                JsonValue json_txlbody= NetLibrary.PostData (url, param);
-				                UsersReturn suss=JsonHelper.ParseJsonToTxlUsersReturn ((JsonObject)json_txlbody);
+				                UsersReturn result=JsonHelper.ParseJsonToTxlUsersReturn ((JsonObject)json_txlbody);
 				
 								// Results keep the raw mobile numbers here. No contact-name
 								// substitution is done.
 								InvokeOnMainThread(delegate{
-								PhoneUsersViewController cc=new PhoneUsersViewController(user,suss.users);
+								PhoneUsersViewController cc=new PhoneUsersViewController(user,result.users);
 								cc.Title="搜寻结果";
 								NavigationController.PushViewController(cc,true);	
 								});

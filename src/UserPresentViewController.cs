@@ -18,7 +18,7 @@ namespace CarWeiboClient
 		private string tempapi;
 		private List<User> Data_Users;
 		private User self;
-		private int flag;
+		private int listType;
 
 		private Dictionary<string, UIImage> Images;
 
@@ -28,11 +28,11 @@ namespace CarWeiboClient
 		
 		private CustomActivity ca;
 		
-		public UserPresentViewController (string _api,User user,int _flag) : base ("UserPresentViewController", null)
+		public UserPresentViewController (string _api,User user,int _listType) : base ("UserPresentViewController", null)
 		{
 			this.api=_api;
 			this.self=user;
-			this.flag=_flag;
+			this.listType=_listType;
 		}
 
 		public override void DidReceiveMemoryWarning ()
@@ -93,7 +93,7 @@ namespace CarWeiboClient
 					ur = JsonHelper.ParseJsonToUsersReturn((JsonObject)json);
 					Data_Users=ur.users;
 					this.currentTotal=ur.total_number;
-					switch(flag){
+					switch(listType){
 					 case 1:
 					TableView.Source = new VisitorDataSource(this);
 					break;
@@ -101,7 +101,7 @@ namespace CarWeiboClient
 					TableView.Source = new InterestDataSource(this);
 					break;
 					 case 3:
-					TableView.Source=new CommentDataSource(this);
+					TableView.Source=new SameCarDataSource(this);
                     break;
 					}
 					}catch(Exception e){
@@ -589,12 +589,12 @@ namespace CarWeiboClient
 		}
 
 		
-		class CommentDataSource : UITableViewSource
+		class SameCarDataSource : UITableViewSource
 		{
 			bool isadding;
 			Dictionary<int, ArroundUserCell> cellcontrollers;
 			
-			public CommentDataSource(UserPresentViewController controller)
+			public SameCarDataSource(UserPresentViewController controller)
 			{
 				userController = controller;
 				PlaceholderImage = UIImage.FromFile("Images/nohead_img.png");

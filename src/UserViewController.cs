@@ -45,7 +45,7 @@ namespace CarWeiboClient
 					if (ur.ret == "100")
 						View.AddSubview (new OwnViewController (ur.user).View);
 					else
-						Alert.showmsg (ur.mgs);
+						Alert.showmsg (ur.msg);
 				} catch (Exception) {
 					Alert.showmsg ("下载数据失败");
 				}

@@ -128,13 +128,13 @@ namespace CarWeiboClient
 					{
 						try
 						{							
-							string DisMobileUL = "https://api.carweibo.example/1/contacts/mobile_unbind.json";
-							string DisMobileP = "uid="+user.uid+"&mobile="+user.mobile;
-							JsonValue ResultU =NetLibrary.PostData(DisMobileUL,DisMobileP);
-							SystemReturn DisMobileR = JsonHelper.ParseJsonToSystemReturn((JsonObject)ResultU);
+							string url = "https://api.carweibo.example/1/contacts/mobile_unbind.json";
+							string param = "uid="+user.uid+"&mobile="+user.mobile;
+							JsonValue json =NetLibrary.PostData(url,param);
+							SystemReturn result = JsonHelper.ParseJsonToSystemReturn((JsonObject)json);
 							// Only a ret of "100" clears the mobile. Any other value shows nothing
 							// and changes nothing.
-							if(DisMobileR.ret=="100")
+							if(result.ret=="100")
 							{
 								Alert.showmsg("已停用手机通讯录匹配。");
 								// Both the in-memory user and the persisted "mobile" default are

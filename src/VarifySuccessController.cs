@@ -44,9 +44,9 @@ namespace CarWeiboClient
 			UIButton btnBack = new UIButton(new RectangleF(0, 0, 50,29));
 			btnBack.SetBackgroundImage( UIImage.FromBundle("Images/back_nav"), UIControlState.Normal);
 			btnBack.TouchUpInside +=  delegate {				
-				// AppDelegate.firetLogin chooses the destination: one step back, or the root login
+				// AppDelegate.firstLogin chooses the destination: one step back, or the root login
 				// screen.
-				if(AppDelegate.firetLogin){
+				if(AppDelegate.firstLogin){
 				  NavigationController.PopViewControllerAnimated(true);	
 				}else{
 				  NavigationController.PopToRootViewController(true);//返回登录界面		
@@ -81,10 +81,10 @@ namespace CarWeiboClient
 							// A null uid or mobile is sent as an empty value.
 							string param="uid="+Uri.EscapeDataString(user.uid ?? string.Empty)+"&mobile="+Uri.EscapeDataString(user.mobile ?? string.Empty);						
 						    JsonValue json_txlbody= NetLibrary.PostData (url, param);
-						    SystemReturn suss=JsonHelper.ParseJsonToSystemReturn ((JsonObject)json_txlbody);
+						    SystemReturn result=JsonHelper.ParseJsonToSystemReturn ((JsonObject)json_txlbody);
 							// The stored mobile is cleared whatever the server returns. The
 							// in-memory user.mobile is cleared only on success.
-							if(suss.ret=="100"){
+							if(result.ret=="100"){
 							  Alert.showmsg("已停用手机通讯录匹配。");
 							  user.mobile="";
 						      NSUserDefaults.StandardUserDefaults.SetString ("","mobile");
@@ -92,7 +92,7 @@ namespace CarWeiboClient
 								NSUserDefaults.StandardUserDefaults.SetString ("","mobile");
 							}
 							//转入车主微博
-							if(AppDelegate.firetLogin){
+							if(AppDelegate.firstLogin){
 							  NavigationController.PopViewControllerAnimated(true);	
 							}else{
 							  NavigationController.PopToRootViewController(true);//返回登录界面		
@@ -169,18 +169,18 @@ namespace CarWeiboClient
 					}
 					string param="uid="+user.uid+"&mobiles="+Uri.EscapeDataString(mobiles);					
 				     JsonValue json_txlbody= NetLibrary.PostData (url, param);
-				     UsersReturn suss=JsonHelper.ParseJsonToTxlUsersReturn((JsonObject)json_txlbody);					
+				     UsersReturn result=JsonHelper.ParseJsonToTxlUsersReturn((JsonObject)json_txlbody);					
 					 //用通讯录中的姓名替换手机号
-					 for(int i=0;i<suss.users.Count;i++){		
+					 for(int i=0;i<result.users.Count;i++){		
 						// A returned mobile is replaced by the contact's name when that name is
 						// non-empty. Otherwise the number is shown.
-						if(!string.IsNullOrEmpty(TxlUsers[suss.users[i].mobile])){
-						  suss.users[i].mobile= TxlUsers[suss.users[i].mobile];
+						if(!string.IsNullOrEmpty(TxlUsers[result.users[i].mobile])){
+						  result.users[i].mobile= TxlUsers[result.users[i].mobile];
 						}			  
 					}
 					 InvokeOnMainThread(delegate{
 				     ca.hide();
-					  PhoneUsersViewController cc=new PhoneUsersViewController(user,suss.users);
+					  PhoneUsersViewController cc=new PhoneUsersViewController(user,result.users);
 					  cc.Title="搜寻结果";
 					  NavigationController.PushViewController(cc,true);	
 					 });

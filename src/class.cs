@@ -9,7 +9,7 @@ namespace CarWeiboClient
 		public class LoginReturn
 		{
 				public string ret;
-				public string mgs;
+				public string msg;
 				public string errcode;
 				public User user;
 				public string request;
@@ -129,7 +129,7 @@ namespace CarWeiboClient
 		public class QueCatRet
 		{
 				public string ret;
-				public string mgs;
+				public string msg;
 				public string errcode;
 				public List<QueCatory> Cats;
 				public QueCatRet ()
@@ -140,7 +140,7 @@ namespace CarWeiboClient
 		public class UserInfoReturn
 		{
 				public string ret;
-				public string mgs;
+				public string msg;
 				public string errcode;
 				public User user;
 				public UserInfoReturn ()
@@ -254,8 +254,8 @@ namespace CarWeiboClient
 				public List<Emotion> GetAllEmotion ()
 				{
 						List<Emotion> list = new List<Emotion> ();
-						XmlNodeList FrandForms = xmlDoc.SelectNodes ("//emotion");
-						foreach (XmlNode item in FrandForms) {
+						XmlNodeList emotionNodes = xmlDoc.SelectNodes ("//emotion");
+						foreach (XmlNode item in emotionNodes) {
 								list.Add (new Emotion () { id = item.Attributes ["id"].Value, filename = item.Attributes ["name"].Value, value = item.Attributes ["value"].Value });
 						}
 						return list;
@@ -268,8 +268,8 @@ namespace CarWeiboClient
 				public List<Emotion> GetEmotionsByView (string Num)
 				{
 						List<Emotion> rtn = new List<Emotion> ();
-						XmlNodeList FrandForms = xmlDoc.SelectNodes ("//view");
-						foreach (XmlNode item in FrandForms) {
+						XmlNodeList viewNodes = xmlDoc.SelectNodes ("//view");
+						foreach (XmlNode item in viewNodes) {
 								if (item.Attributes ["id"].Value.ToString () == Num) {
 										XmlNodeList emos = item.SelectNodes ("emotion");
 										foreach (XmlNode imgnode in emos) {

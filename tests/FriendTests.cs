@@ -134,7 +134,7 @@ namespace CarWeiboClient.Tests
 			using (var phone = Phone.SignedIn ()) {
 				User alice = new User { uid = phone.Saved ("uid"), username = "alice", face = phone.Saved ("face") };
 				FriendController friends = new FriendController (ref alice);
-				friends.GetBudgeValue ("3", "0");
+				friends.SetBadgeValue ("3", "0");
 				var labels = friends.View.Subviews.OfType<UILabel> ().Select (l => l.Text).ToList ();
 				Assert.Contains ("3", labels);
 				Assert.DoesNotContain ("0", labels);

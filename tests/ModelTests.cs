@@ -26,7 +26,7 @@ namespace CarWeiboClient.Tests
 			Assert.Equal (DateTimeOffset.FromUnixTimeSeconds (0).LocalDateTime, JsonHelper.ConvertIntDateTime (list.users [0].timestamp));
 			var refusal = JsonHelper.ParseJsonToLoginReturn ((JsonObject)JsonValue.Parse ("{\"ret\":\"101\",\"msg\":\"用户名或密码错误\",\"errcode\":\"1\"}"));
 			Assert.Equal ("101", refusal.ret);
-			Assert.Equal ("用户名或密码错误", refusal.mgs);
+			Assert.Equal ("用户名或密码错误", refusal.msg);
 			Assert.Null (refusal.user);
 		}
 
