@@ -31,7 +31,6 @@ namespace CarWeiboClient
 		public override void ViewDidLoad ()
 		{
 			base.ViewDidLoad ();
-			base.ViewDidLoad ();
 			// The indicator is shown before loading starts and hidden on both success and failure
 			// of the load.
 			ca = new CustomActivity(this.View);
@@ -109,7 +108,7 @@ namespace CarWeiboClient
 		{
 			NSUrl url = NSUrl.FromString(ImageUrl);
 			NSData data = NSData.FromUrl(url);
-			this.InvokeOnMainThread(new NSAction(delegate {
+			this.InvokeOnMainThread(delegate {
 				try
 				{
 					UIImage img = UIImage.LoadFromData(data);
@@ -123,7 +122,7 @@ namespace CarWeiboClient
 					ca.hide();
 					Alert.showmsg("网络不稳定或图片不存在。");
 				}
-			}));
+			});
 			
 		}
 		private void ReleaseDesignerOutlets ()

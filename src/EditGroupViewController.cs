@@ -175,7 +175,7 @@ namespace CarWeiboClient
 						if (old is UITextField)
 							old.RemoveFromSuperview ();
 					UITextField textfield = new UITextField(new RectangleF(cell.Frame.X+40,cell.Frame.Y+10,250,30));
-					textfield.Text = row.group_name;;
+					textfield.Text = row.group_name;
 					textfield.BorderStyle = UITextBorderStyle.RoundedRect;
 					cell.AddSubview(textfield);
 					

@@ -175,12 +175,11 @@ namespace CarWeiboClient
 			{				
 				if(userController.Images.ContainsKey(user.face))
 				{
-					UIImage outimg = (UIImage)userController.Images[user.face];	
-					controller.ImageIcon.Image = outimg;
+					controller.ImageIcon.Image = userController.Images[user.face];	
 				}else
 				{
 					controller.ImageUrl = user.face;
-					ThreadPool.QueueUserWorkItem(new WaitCallback(RequestImage), controller);
+					ThreadPool.QueueUserWorkItem(RequestImage, controller);
 				}
 				
 				
@@ -224,7 +223,7 @@ namespace CarWeiboClient
 					isadding = true;
 					selectIndexpath = indexPath;
 					userController.ca.show();
-					ThreadPool.QueueUserWorkItem(new WaitCallback (AddNewRows), tableView);
+					ThreadPool.QueueUserWorkItem(AddNewRows, tableView);
 				}
 			}
 			
@@ -318,7 +317,7 @@ namespace CarWeiboClient
 				string para = "?uid=" + self.uid + "&pagesize=" + pageSize + "&keyword="+ Uri.EscapeDataString (keyword) + "&page="+ pageNum;
 				tempapi = api + para;
 				
-				ThreadPool.QueueUserWorkItem (new WaitCallback(ReloadUsers), null);			
+				ThreadPool.QueueUserWorkItem (ReloadUsers, null);			
 			};
 			
 			tableView.Hidden =true;
@@ -352,9 +351,7 @@ namespace CarWeiboClient
 				}
 				
 				});
-			RootElement r = root;
-			
-			dv = new DialogViewController (UITableViewStyle.Plain, r, true);
+			dv = new DialogViewController (UITableViewStyle.Plain, root, true);
 			
 			dv.View.Frame = new RectangleF(0,44,320,436);
 			UIToolbar toolbar = new UIToolbar (new RectangleF (0, 0, 320, 44));
@@ -442,7 +439,7 @@ namespace CarWeiboClient
 		{
 			ca.show ();
 			
-			ThreadPool.QueueUserWorkItem (new WaitCallback(ArroundPerson), null);
+			ThreadPool.QueueUserWorkItem (ArroundPerson, null);
 		}
 		
 		public void ArroundPerson (object state)
@@ -478,7 +475,7 @@ namespace CarWeiboClient
 
 			
 			ca.show ();
-			ThreadPool.QueueUserWorkItem (new WaitCallback(MatchContacts), null);	
+			ThreadPool.QueueUserWorkItem (MatchContacts, null);	
 			
 		}
 		Dictionary<string,string> TxlUsers;
@@ -569,7 +566,7 @@ namespace CarWeiboClient
 		private void Visiter ()
 		{
 			ca.show ();
-			ThreadPool.QueueUserWorkItem (new WaitCallback(asynVisitor), null);
+			ThreadPool.QueueUserWorkItem (asynVisitor, null);
 			
 			if (labVisits != null) {
 				labVisits.Hidden = true;
@@ -598,7 +595,7 @@ namespace CarWeiboClient
 		private void MayInterest ()
 		{
 			ca.show ();
-			ThreadPool.QueueUserWorkItem (new WaitCallback(asynInterest), null);
+			ThreadPool.QueueUserWorkItem (asynInterest, null);
 						
 			if (isFansAdd) {
 				labFans.Hidden = true;

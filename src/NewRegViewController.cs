@@ -164,7 +164,7 @@ namespace CarWeiboClient
 		public override void ViewDidUnload ()
 		{
 			base.ViewDidUnload ();	
-			emailElement.Dispose();;	
+			emailElement.Dispose();	
 	        nameElement.Dispose();
 	        pwdElement.Dispose();
 	        confirmElement.Dispose();

@@ -210,7 +210,7 @@ namespace CarWeiboClient
 			btn_send.SetBackgroundImage(UIImage.FromBundle("Images/PF_nav_b"),UIControlState.Highlighted);
 			btn_send.TouchUpInside += delegate {
 				ca.show();
-				System.Threading.ThreadPool.QueueUserWorkItem (new System.Threading.WaitCallback (UploadPic));
+				System.Threading.ThreadPool.QueueUserWorkItem (UploadPic);
 			};
 			
 			btn_pic.SetBackgroundImage(UIImage.FromBundle("Images/PP_nav_a"),UIControlState.Normal);

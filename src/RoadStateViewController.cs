@@ -254,12 +254,12 @@ namespace CarWeiboClient
 			{
 				// Both columns are read from the picker, not just the changed row, so direction
 				// and reason always match what is shown.
-				userController.direction = data[0][picker.SelectedRowInComponent(0)].ToString();
+				userController.direction = data[0][picker.SelectedRowInComponent(0)];
 				
 				if(picker.SelectedRowInComponent(1)==0)
 					userController.reason = string.Empty;
 				else
-					userController.reason = data[1][picker.SelectedRowInComponent(1)].ToString();
+					userController.reason = data[1][picker.SelectedRowInComponent(1)];
 			} 
 			
 			public override float GetComponentWidth(UIPickerView picker, int component)
@@ -300,7 +300,7 @@ namespace CarWeiboClient
 			
 			public override void Selected (UIPickerView picker, int row, int component)
 			{
-				userController.direction = data[row].ToString();
+				userController.direction = data[row];
 			} 
 		}
 		

@@ -49,7 +49,7 @@ namespace CarWeiboClient
 			this.pageSize=10;
 			this.Images=new Dictionary<string, UIImage>();
 			tempapi=api+"&count="+pageSize.ToString()+ "&page=" + pageNum;
-			ThreadPool.QueueUserWorkItem(new WaitCallback(loadUsers),null);
+			ThreadPool.QueueUserWorkItem(loadUsers,null);
 			UIButton btn_back=new UIButton(new RectangleF(0,0,50,29));
 			btn_back.SetBackgroundImage(UIImage.FromBundle("Images/back_nav"),UIControlState.Normal);
 			btn_back.TouchUpInside+=delegate {
@@ -199,7 +199,7 @@ namespace CarWeiboClient
 		           }
 		        cell.Accessory=UITableViewCellAccessory.DisclosureIndicator;
                 User user=userController.Data_Users[indexPath.Row];
-				owner.labName.Text=user.username as string;
+				owner.labName.Text=user.username;
 				if(user.gender=="1")
 				{
 					owner.gender.Text="♂";
@@ -218,7 +218,7 @@ namespace CarWeiboClient
 				{
 					owner.ImageV.Hidden=true;
 				}
-				owner.labdetail.Text=user.description as string;
+				owner.labdetail.Text=user.description;
 				owner.labdistance.Text=JsonHelper.ConvertIntDateTime(user.timestamp).ToString("MM-dd")+" "+JsonHelper.ConvertIntDateTime(user.timestamp).ToString("HH:mm");
 		        owner.ImageView.Image=PlaceholderImage;
 		        GetImage(owner,user);
@@ -240,15 +240,14 @@ namespace CarWeiboClient
 
 			void GetImage(ArroundUserCell controller, User user)
 			{
-				controller.ImageUrl=user.face as string;
+				controller.ImageUrl=user.face;
 		        if (userController.Images.ContainsKey(user.face))
 				{
-			        UIImage Image = userController.Images[user.face];
-			        controller.ImageView.Image=Image;
+			        controller.ImageView.Image=userController.Images[user.face];
 		        }
 			    else
 			    {
-					ThreadPool.QueueUserWorkItem(new WaitCallback(RequestImage),controller);
+					ThreadPool.QueueUserWorkItem(RequestImage,controller);
 		        }
 			}
 			
@@ -280,7 +279,7 @@ namespace CarWeiboClient
 			    if(indexPath.Row<userController.Data_Users.Count)
 			     {
 			       UserViewController uvc=new UserViewController(userController.Data_Users[indexPath.Row].uid,userController.self);
-				   uvc.Title=userController.Data_Users[indexPath.Row].username as string;
+				   uvc.Title=userController.Data_Users[indexPath.Row].username;
 				   userController.NavigationController.PushViewController(uvc,true);
 			     }
 				else
@@ -289,7 +288,7 @@ namespace CarWeiboClient
 					{
 				    isadding=true;
 					userController.ca.show();
-					ThreadPool.QueueUserWorkItem(new WaitCallback(AddNewRows),tableView);
+					ThreadPool.QueueUserWorkItem(AddNewRows,tableView);
 					}
 			     }
 			}
@@ -422,8 +421,8 @@ namespace CarWeiboClient
 				cell.Tag=indexPath.Row;
 				cell.TextLabel.Font=UIFont.FromName("Helvetica",14);
 				cell.DetailTextLabel.Font=UIFont.FromName("Helvetica",12);
-				cell.TextLabel.Text=user.username as string;
-				cell.DetailTextLabel.Text=user.contact as string +"个间接关注人";
+				cell.TextLabel.Text=user.username;
+				cell.DetailTextLabel.Text=user.contact +"个间接关注人";
 
 				cell.ImageView.Frame=new RectangleF(5,5,40,40);
 				if (user.image== null){
@@ -507,7 +506,7 @@ namespace CarWeiboClient
 			    if(indexPath.Row<userController.Data_Users.Count)
 			     {
 			       UserViewController uvc=new UserViewController(userController.Data_Users[indexPath.Row].uid,userController.self);
-				   uvc.Title=userController.Data_Users[indexPath.Row].username as string;
+				   uvc.Title=userController.Data_Users[indexPath.Row].username;
 				   userController.NavigationController.PushViewController(uvc,true);
 			     }
 				else
@@ -516,7 +515,7 @@ namespace CarWeiboClient
 					{
 				    isadding=true;
 					userController.ca.show();
-					ThreadPool.QueueUserWorkItem(new WaitCallback(AddNewRows),tableView);
+					ThreadPool.QueueUserWorkItem(AddNewRows,tableView);
 					}
 			     }
 			}
@@ -570,7 +569,7 @@ namespace CarWeiboClient
 						UIApplication.SharedApplication.NetworkActivityIndicatorVisible=true;
 						using (GzipWebClient wc = new GzipWebClient())
 						{
-							data = wc.DownloadData (user.face as string);
+							data = wc.DownloadData (user.face);
 						}
 					}
 					finally {
@@ -671,7 +670,7 @@ namespace CarWeiboClient
 		           }
 		        cell.Accessory=UITableViewCellAccessory.DisclosureIndicator;
                 User user=userController.Data_Users[indexPath.Row];
-				owner.labName.Text=user.username as string;
+				owner.labName.Text=user.username;
 				if(user.gender=="1")
 				{
 					owner.gender.Text="♂";
@@ -690,7 +689,7 @@ namespace CarWeiboClient
 				{
 					owner.ImageV.Hidden=true;
 				}
-				owner.labdetail.Text=user.description as string;
+				owner.labdetail.Text=user.description;
 				owner.labdistance.Text=string.Empty;
 		        owner.ImageView.Image=PlaceholderImage;
 		        GetImage(owner,user);
@@ -712,15 +711,14 @@ namespace CarWeiboClient
 			
 			void GetImage(ArroundUserCell controller, User user)
 			{
-				controller.ImageUrl=user.face as string;
+				controller.ImageUrl=user.face;
 		        if (userController.Images.ContainsKey(user.face))
 				{
-			        UIImage Image = userController.Images[user.face];
-			        controller.ImageView.Image=Image;
+			        controller.ImageView.Image=userController.Images[user.face];
 		        }
 			    else
 			    {
-					ThreadPool.QueueUserWorkItem(new WaitCallback(RequestImage),controller);
+					ThreadPool.QueueUserWorkItem(RequestImage,controller);
 		        }
 			}
 			
@@ -751,7 +749,7 @@ namespace CarWeiboClient
 			    if(indexPath.Row<userController.Data_Users.Count)
 			     {
 			       UserViewController uvc=new UserViewController(userController.Data_Users[indexPath.Row].uid,userController.self);
-				   uvc.Title=userController.Data_Users[indexPath.Row].username as string;
+				   uvc.Title=userController.Data_Users[indexPath.Row].username;
 				   userController.NavigationController.PushViewController(uvc,true);
 			     }
 				else
@@ -760,7 +758,7 @@ namespace CarWeiboClient
 					{
 				    isadding=true;
 					userController.ca.show();
-					ThreadPool.QueueUserWorkItem(new WaitCallback(AddNewRows),tableView);
+					ThreadPool.QueueUserWorkItem(AddNewRows,tableView);
 					}
 			     }
 			}

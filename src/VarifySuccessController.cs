@@ -71,7 +71,7 @@ namespace CarWeiboClient
 				alert.Message="停用后，车主微博将不能为你找到手机通讯录里的车主微博朋友。";
 				alert.AddButton("是");
 				alert.AddButton("否");
-				alert.Clicked += new EventHandler<UIButtonEventArgs>(delegate(object sender, UIButtonEventArgs b)
+				alert.Clicked += delegate(object sender, UIButtonEventArgs b)
 				{
 					// Index 0 is the first button added, "是". "否" takes no action.
 					if (b.ButtonIndex==0) 
@@ -105,7 +105,7 @@ namespace CarWeiboClient
 						
 					}
 					
-				});
+				};
 	           alert.Show();
 			};		
 		}

@@ -211,14 +211,14 @@ namespace CarWeiboClient
 				/// </summary>
 				public bool IsExists (string xpath)
 				{
-						return xmlDoc.DocumentElement.SelectSingleNode (xpath) != null ? true : false;
+						return xmlDoc.DocumentElement.SelectSingleNode (xpath) != null;
 				}
 				/// <summary>
 				/// 用xpath表达式是否存在节点
 				/// </summary>
 				public bool IsExists (XmlNode xn, string xpath)
 				{
-						return xn.SelectSingleNode (xpath) != null ? true : false;
+						return xn.SelectSingleNode (xpath) != null;
 				}
 				/// <summary>
 				/// 用XPATH表达式，选择节点
@@ -270,7 +270,7 @@ namespace CarWeiboClient
 						List<Emotion> rtn = new List<Emotion> ();
 						XmlNodeList viewNodes = xmlDoc.SelectNodes ("//view");
 						foreach (XmlNode item in viewNodes) {
-								if (item.Attributes ["id"].Value.ToString () == Num) {
+								if (item.Attributes ["id"].Value == Num) {
 										XmlNodeList emos = item.SelectNodes ("emotion");
 										foreach (XmlNode imgnode in emos) {
 												rtn.Add (new Emotion () { id = imgnode.Attributes ["id"].Value, filename = imgnode.Attributes ["name"].Value, value = imgnode.Attributes ["value"].Value });
